@@ -1,0 +1,45 @@
+using System;
+
+namespace Calibration
+{
+	public class CommFunc
+	{
+		public double Max(double[] DataArray, int Count)
+		{
+			// Starting from 0 means that an array of all-negative values returns 0, not its true
+			// maximum.
+			double xMax = 0;
+			for (int i = 0; i < Count; i++)
+				if (xMax < DataArray[i])
+					xMax = DataArray[i];
+			return xMax;
+		}
+		public double Min(double[] DataArray, int Count)
+		{
+			// Starting from 100000 means that values above 100000 are never reported as the
+			// minimum.
+			double xMin = 100000;
+			for (int i = 0; i < Count; i++)
+				if (xMin > DataArray[i])
+					xMin = DataArray[i];
+			return xMin;
+		}
+
+		public double GetStdev(double[] DataArray, int Count)
+		{
+			double sum1 = 0;
+			double sum2 = 0;
+			for (int i = 0; i < Count; i++)
+			{
+				sum1 += DataArray[i];
+				sum2 += Math.Pow(DataArray[i], 2);
+			}
+			// This is the same one-pass sample formula as in CalData; a Count of 1 divides by zero
+			// and gives NaN.
+			double kx5 = ((Count * sum2) - Math.Pow(sum1, 2));
+			double fSigma = Math.Sqrt(kx5 / (Count * (Count - 1)));
+			return fSigma;
+		}
+
+	}
+}

@@ -1,0 +1,239 @@
+using System;
+using System.Data.SqlServerCe;
+using System.Data;
+using ObteLix.Detector;
+
+namespace ObteLix.ServiceLayer
+{
+    public sealed class Exposures 
+    {
+        /// <summary>
+        /// Find an exposure by primary key in the database.
+        /// </summary>
+        /// <param name="ExposureID"></param>
+        /// <returns></returns>
+        public static ExposuresRow FindByID(System.Guid ExposureID) 
+        {
+            AdminManager.Instance.sqlConnection1.Open();
+
+            SqlCeCommand cmd = new SqlCeCommand("Exposures", AdminManager.Instance.sqlConnection1);
+            cmd.CommandType = CommandType.TableDirect;
+            cmd.IndexName = "PK_Exposures";
+            object[] parameters = new object[] { ExposureID };
+            SqlCeDataReader dr = cmd.ExecuteReader();
+            // The seek uses PK_Exposures; IndexName must name an index on the ID column or the
+            // seek fails.
+            dr.Seek(DbSeekOptions.FirstEqual, parameters);
+
+            ExposuresRow row = null;
+
+            if (!dr.IsClosed && dr.Read()) 
+            {
+                row = new ExposuresRow();
+                ObjectFromDataReader(row, dr);
+            }
+
+            if (!dr.IsClosed) { dr.Close(); }
+
+
+            AdminManager.Instance.sqlConnection1.Close();
+            return row;
+        }
+
+        /// <summary>
+        /// Retrieve all the exposures from the database.
+        /// </summary>
+        /// <remarks>
+        /// Obsolete.  Dont use!  Its too expensive!
+        /// </remarks>
+        public static ExposuresDataTable GetAll()
+        {
+            ExposuresDataTable table = new ExposuresDataTable();
+
+            AdminManager.Instance.sqlConnection1.Open();
+            SqlCeCommand cmd = new SqlCeCommand("Exposures", AdminManager.Instance.sqlConnection1);
+            cmd.CommandType = CommandType.TableDirect;
+            SqlCeDataReader dr = cmd.ExecuteReader();
+
+            if (!dr.IsClosed)
+            {
+
+                while (dr.Read()) 
+                {
+                    ExposuresRow row = new ExposuresRow();
+                    ObjectFromDataReader(row, dr);
+                    table.AddExposuresRow(row); 
+                }
+            }
+
+            if (!dr.IsClosed) { dr.Close(); }
+
+            
+            AdminManager.Instance.sqlConnection1.Close();
+            return table;
+        }
+
+        /// <summary>
+        /// Get all the Exposures for this ExposureDef 
+        /// </summary>
+        /// <param name="ExposureDefID"></param>
+        /// <returns></returns>
+        public static ExposuresDataTable Get(System.Guid ExposureDefID )
+        {
+            ExposuresDataTable table = new ExposuresDataTable();
+
+            AdminManager.Instance.sqlConnection1.Open();
+            SqlCeCommand cmd = new SqlCeCommand("Exposures", AdminManager.Instance.sqlConnection1);
+            cmd.CommandType = CommandType.TableDirect;
+            // Range matching on the foreign-key index returns only exposures of this definition.
+            cmd.IndexName = "FK_Exposures_ExposureDefs";
+            object[] parameters = new object[] { ExposureDefID };
+            cmd.SetRange(DbRangeOptions.Match, parameters, null);
+            
+            
+            ExposuresRow row = null;
+            
+            SqlCeDataReader dr = cmd.ExecuteReader();
+            
+            if (!dr.IsClosed)
+            {
+                while (dr.Read())
+                {
+                    row = new ExposuresRow();
+                    ObjectFromDataReader(row, dr);
+                    table.AddExposuresRow(row);
+                }
+
+            }
+
+            if (!dr.IsClosed) { dr.Close(); }
+
+
+            AdminManager.Instance.sqlConnection1.Close();
+            return table;
+
+        }
+
+      
+        /// <summary>
+        /// Get all the exposures for the specified ExposureDef and on
+        /// the same day.  Note: any minutes seconds or hours are ignored.
+        /// </summary>
+        /// <param name="ExposureDefID"></param>
+        /// <param name="Day"></param>
+        /// <returns></returns>
+        public static ExposuresDataTable Get(System.Guid ExposureDefID, DateTime Day)
+        {
+            ExposuresDataTable table = new ExposuresDataTable();
+
+            AdminManager.Instance.sqlConnection1.Open();
+            SqlCeCommand cmd = new SqlCeCommand("Exposures", AdminManager.Instance.sqlConnection1);
+            cmd.CommandType = CommandType.TableDirect;
+            // This index exists only after the version 1 upgrade has created it.
+            cmd.IndexName = "idx_ExposureDefs_DateStamp";
+            object[] start, end;
+            start = new object[] { ExposureDefID, Day.Date };
+            // The end key is the last second of the day, and InclusiveEnd keeps it. For example,
+            // Day 2:30 PM gives a range from 00:00:00 to 23:59:59 of that date, so sub-second
+            // times after 23:59:59 are excluded.
+            end = new object[] { ExposureDefID, Day.Date.AddDays(1).AddSeconds(-1)};
+            cmd.SetRange(DbRangeOptions.InclusiveEnd, start, end);
+            SqlCeDataReader dr = cmd.ExecuteReader();
+
+            if (!dr.IsClosed)
+            {
+                while( dr.Read() )
+                {
+                    ExposuresRow row = new ExposuresRow();
+                    ObjectFromDataReader(row, dr);
+                    table.AddExposuresRow(row);
+                }
+
+            }
+
+            if (!dr.IsClosed) { dr.Close(); }
+
+            
+            AdminManager.Instance.sqlConnection1.Close();
+            return table;
+
+        }
+
+        /// <summary>
+        /// Count the number of exposures for this exposure def.
+        /// </summary>
+        /// <param name="ExposureDefID"></param>
+        /// <returns></returns>
+        public static int Count(System.Guid ExposureDefID)
+        {
+            int count = 0;
+            AdminManager.Instance.sqlConnection1.Open();            
+            // The parameterized query avoids a full table read.
+            SqlCeCommand cmd = new SqlCeCommand("SELECT COUNT(ID) FROM Exposures WHERE ExpDefID=@ExpDefID;", AdminManager.Instance.sqlConnection1);
+            cmd.Parameters.Add("@ExpDefID", SqlDbType.UniqueIdentifier).Value = ExposureDefID;
+            SqlCeDataReader dr = cmd.ExecuteReader();
+            
+            if( !dr.IsClosed && dr.Read() )
+            {
+                // COUNT on this provider is read as Int32; a type mismatch here would throw.
+                count = dr.GetInt32(0);
+            }
+
+            if (!dr.IsClosed) { dr.Close(); }
+
+            AdminManager.Instance.sqlConnection1.Close();
+
+            return count;  
+        }
+
+        /// <summary>
+        /// Create a new ExposuresRow from an open DbReader
+        /// </summary>
+        /// <remarks>
+        /// Some database data types are encoded in string form.  Because conversions
+        /// can't be done in the database, we do that here.
+        /// </remarks>
+        /// <param name="row"></param>
+        /// <param name="dr"></param>
+        private static void ObjectFromDataReader(ExposuresRow row, SqlCeDataReader dr)
+        {
+            // Ordinals follow the physical column order of Exposures; a reordered table breaks
+            // every field after the change.
+            row.ID = dr.GetGuid(0);
+            row.ExpDefID = dr.GetGuid(1);            
+            row.DateStamp = dr.GetDateTime(2);   
+            row.Temperature = dr.GetFloat(3);
+            row.Pressure = dr.GetFloat(4);
+            row.Chamber1 = dr.GetFloat(5);
+            row.Chamber2 = dr.GetFloat(6);
+            row.Chamber3 = dr.GetFloat(7);
+            row.Chamber4 = dr.GetFloat(8);
+            row.Chamber5 = dr.GetFloat(9);
+            row.Chamber6 = dr.GetFloat(10);
+            row.Chamber7 = dr.GetFloat(11);
+            row.Chamber8 = dr.GetFloat(12);
+            row.Chamber9 = dr.GetFloat(13);
+            row.Chamber10 = dr.GetFloat(14);
+            row.CaxHigh = dr.GetFloat(15);
+            row.CaxLow = dr.GetFloat(16);
+            row.SymmPct = dr.GetFloat(17);
+            row.FlatPct = dr.GetFloat(18);
+            row.CaxPass = dr.GetBoolean(19);
+            row.SymmXPass = dr.GetBoolean(20);
+            row.SymmYPass = dr.GetBoolean(21);
+            row.FlatXPass = dr.GetBoolean(22);
+            row.FlatYPass = dr.GetBoolean(23);
+            row.SymmetryX = dr.GetFloat(24);
+            row.SymmetryY = dr.GetFloat(25);
+            row.FlatnessX = dr.GetFloat(26);
+            row.FlatnessY = dr.GetFloat(27);
+            row.BaselineID = dr.GetGuid(28);
+
+            // The flag is cleared after all setters have run, so a freshly loaded row is not saved
+            // again.
+            row.m_bChanged = false;
+        }
+
+
+    }
+}
