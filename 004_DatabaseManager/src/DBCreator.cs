@@ -6,6 +6,7 @@ using System.Data.SqlServerCe;
 using Microsoft.Win32;
 
 using ObteLix.Util;
+using ObteLix.DataSource;
 
 namespace DatabaseManager
 {

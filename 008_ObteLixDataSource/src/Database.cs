@@ -6,6 +6,7 @@ using System.IO;
 using System.Windows.Forms;
 using System.Text;
 using System.Security.Cryptography;
+using ObteLix.Util;
 
 namespace ObteLix.DataSource
 {
@@ -13,8 +14,8 @@ namespace ObteLix.DataSource
 	{
         private const string DATABASE_NAME = @"ObteLix";
         private const string DATABASE_PASSWORD = @"";
-        private const string DATABASE_FILE = @"\My Documents\ObteLix.sdf";
-        private const string DATABASE_CONNECTION_STRING = @"Data Source=" + DATABASE_FILE + ";SSCE:Database Password=" + DATABASE_PASSWORD + "";
+        private static string DATABASE_FILE { get { return SystemSettings.DatabaseFile; } }
+        private static string DATABASE_CONNECTION_STRING { get { return @"Data Source=" + DATABASE_FILE + ";SSCE:Database Password=" + DATABASE_PASSWORD + ""; } }
 
         private const string SQLSERVER_LOGIN = @"sa";
         private const string SQLSERVER_PASSWORD = @"YOUR_SQLSERVER_PASSWORD";
@@ -43,7 +44,7 @@ namespace ObteLix.DataSource
             al = new System.Collections.ArrayList();
         }
 
-        public string ConnectionString
+        public static string ConnectionString
         {
             get
             {
@@ -51,7 +52,7 @@ namespace ObteLix.DataSource
             }
         }
         #region Private Methods
-        public void ShowSQLErrors(SqlCeException e)
+        public static void ShowSQLErrors(SqlCeException e)
 		{
 			SqlCeErrorCollection errorCollection = e.Errors;
 			StringBuilder bld = new StringBuilder();

@@ -5,6 +5,7 @@ using System.Data.SqlServerCe;
 using System.Data;
 
 using ObteLix.Util;
+using ObteLix.DataSource;
 
 namespace ObteLix.ServiceLayer
 {

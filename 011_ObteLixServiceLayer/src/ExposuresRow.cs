@@ -92,6 +92,30 @@ namespace ObteLix.ServiceLayer
         }
 
         /// <summary>
+        /// Adds one detector frame. Each chamber's counts, less its offset and the leakage over the
+        /// frame, become a dose through the calibration curve, times the definition's calibration
+        /// factor and chamber scale factor and, where the definition applies it, the air-density
+        /// correction (273.15 + T) / 295.15 * 760 / P (reference 22 °C and 760 mmHg). The doses
+        /// add to the integrated dose and stay as the last frame, which the rates read.
+        /// </summary>
+        public void AddFrame(int frameTicks, int accTicks, int c1, int c2, int c3, int c4, int c5, int c6, int c7, int c8, int c9, int c10)
+        {
+            int[] counts = { c1, c2, c3, c4, c5, c6, c7, c8, c9, c10 };
+            ScaleFactorsRow factors = ExposureDefsRow.ScaleFactorsRow;
+            double adcf = ExposureDefsRow.ApplyADCF ? (273.15 + m_Temperature) / 295.15 * 760.0 / m_Pressure : 1.0;
+            float[] dose = new float[10];
+            for (int i = 0; i < 10; i++)
+            {
+                double d = ToDose(counts[i] - offset[i] - leakage[i] * frameTicks, i) * factors.CalFactor * factors[i] * adcf;
+                integratedDose[i] += d;
+                dose[i] = (float)d;
+            }
+            lastFrame = new FramesRow(m_ID, frameTicks, accTicks, dose[0], dose[1], dose[2], dose[3], dose[4],
+                dose[5], dose[6], dose[7], dose[8], dose[9]);
+            m_NeedRecalc = true;
+        }
+
+        /// <summary>
         /// Inverts the per-chamber calibration curve counts = A*d^2 + B*d + C to get a dose.
         /// </summary>
         private double ToDose(double counts, int chamberIndex)
@@ -492,6 +516,7 @@ namespace ObteLix.ServiceLayer
 			// The stamp is refreshed on every save, so it records save time rather than
 			// measurement time.
 			DateStamp = DateTime.Now;
+			m_bChanged = true;
 			if (ID == Guid.Empty)
 				ID = GuidGenerator.NewGuid();
 			base.Save();
