@@ -856,7 +856,7 @@ namespace ObteLix.GuiServices
 			levelMeter.Visible = false;
 			lbllevelMeter.Visible = false;
 		
-			Exposure exp = m_Measure.Exposure;
+			ExposuresRow exp = m_Measure.Exposure;
 
 			txtFlatnessX.Text = exp.FlatnessX.ToString("F2");
 			txtFlatnessY.Text = exp.FlatnessY.ToString("F2");

@@ -153,6 +153,8 @@ namespace ObteLix.GuiServices
 			m_ZeroDlg = new frmZero();
 
 			detector.OnMeasurementComplete += new DetectorBase.MeasurementComplete(detector_OnMeasurementComplete);
+			// Detector events are Invoked on this form, which callers may use before showing it.
+			CreateHandle();
 		}
 
 
@@ -628,6 +630,7 @@ namespace ObteLix.GuiServices
 		{
 			Stop();
 			this.DialogResult = DialogResult.Cancel;
+			if( OnMeasurementCanceled != null ) OnMeasurementCanceled();
 		}
 
 		private void Clear()
@@ -1098,6 +1101,7 @@ namespace ObteLix.GuiServices
 				{
 					frm.Close();
 					this.DialogResult = DialogResult.Cancel;
+					if( OnMeasurementCanceled != null ) OnMeasurementCanceled();
 					return;
 				}
 				else
@@ -1141,7 +1145,7 @@ namespace ObteLix.GuiServices
 			switch( expDef.StartTrig )
 			{
 				case MeasurementTriggers.Manual:
-					detector.StartTrigger = Trigger.None;
+					detector.StartTrigger = Trigger.Manual;
 					break;
 
 				case MeasurementTriggers.Threshold:
@@ -1156,7 +1160,7 @@ namespace ObteLix.GuiServices
 			switch( expDef.StopTrig )
 			{
 				case MeasurementTriggers.Manual:
-					detector.StopTrigger = Trigger.None;
+					detector.StopTrigger = Trigger.Manual;
 					break;
 
 				case MeasurementTriggers.Threshold:
@@ -1165,7 +1169,7 @@ namespace ObteLix.GuiServices
 					break;
 
 				case MeasurementTriggers.TimeLimit:
-					detector.StopTrigger = Trigger.MaxTime;
+					detector.StopTrigger = Trigger.FrameCount;
 					// Frames allowed = time limit in ticks divided by ticks per frame, cut to 16
 					// bits. For example, if the limit is 100 times the frame length, MaxFrames is
 					// 100; a quotient above 65535 wraps.
@@ -1220,6 +1224,7 @@ namespace ObteLix.GuiServices
 					               (int)data.ADCData[7], 
 					               (int)data.ADCData[8], 
 					               (int)data.ADCData[9]);
+				if( OnNewFrame != null ) OnNewFrame( data );
 			}
 			m_Measure_OnData();
 		}
@@ -1244,6 +1249,7 @@ namespace ObteLix.GuiServices
 			{
 				m_Measure_OnMeasurementComplete();
 				detector.NewData -= new DetectorBase.DataArrived(detector_NewData);
+				if( OnMeasurementComplete != null ) OnMeasurementComplete();
 			}
 			else if( StateZero1 == m_MeasurementState )
 			{
@@ -1303,8 +1309,8 @@ namespace ObteLix.GuiServices
 
 			m_Manager.Clear();
 
-			detector.StartTrigger = Trigger.None;
-			detector.StopTrigger = Trigger.None;
+			detector.StartTrigger = Trigger.Manual;
+			detector.StopTrigger = Trigger.Manual;
 
 			m_MeasurementState = StateZero1;
 			detector.NewData += new DetectorBase.DataArrived(detector_ZeroData);

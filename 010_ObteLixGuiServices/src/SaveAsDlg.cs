@@ -217,7 +217,7 @@ namespace ObteLix.GuiServices
 			{
 				// The trailing separator makes GetDirectoryName return the folder itself. For
 				// example, "Storage Card\Docs\" gives "Storage Card\Docs".
-				this.CurrentDirectory = System.IO.Path.GetDirectoryName(CurrentDirectory + "\\" + listView.Items[listView.SelectedIndices[0]].Text + "\\");
+				this.CurrentDirectory = System.IO.Path.GetDirectoryName(CurrentDirectory + "/" + listView.Items[listView.SelectedIndices[0]].Text + "/");
 				PopulateListView();
 			}
 			else this.FileName = listView.Items[listView.SelectedIndices[0]].Text;
@@ -256,7 +256,7 @@ namespace ObteLix.GuiServices
 		{
 			// For example, "Storage Card\Docs" and "a.txt" give the full path of "Storage
 			// Card\Docs\a.txt".
-			get{return System.IO.Path.GetFullPath(CurrentDirectory + "\\" + FileName);}
+			get{return System.IO.Path.GetFullPath(CurrentDirectory + "/" + FileName);}
 			set
 			{
 				// This splits a full path into a folder and a name, the reverse of the getter.
@@ -291,9 +291,9 @@ namespace ObteLix.GuiServices
 				{
 					try
 					{						
-						System.IO.Directory.CreateDirectory(CurrentDirectory + "\\" + dlg.FolderName);
+						System.IO.Directory.CreateDirectory(CurrentDirectory + "/" + dlg.FolderName);
 						// After creating the new folder, the dialog moves into it.
-						this.CurrentDirectory = CurrentDirectory + "\\" + dlg.FolderName;
+						this.CurrentDirectory = CurrentDirectory + "/" + dlg.FolderName;
 						PopulateListView();
 					}
 					catch(System.Exception Ex)

@@ -123,8 +123,8 @@ namespace ObteLix.GuiServices
             // sequence.
             m_Manager.Clear();
             m_FrameCnt = 0;
-            m_detector.StartTrigger = Trigger.AT_INIT;
-            m_detector.StopTrigger = Trigger.IMMEDIATELY; 
+            m_detector.StartTrigger = Trigger.Manual;
+            m_detector.StopTrigger = Trigger.Manual; 
             // This handler is attached on every call and detached once zeroing stops.
             m_detector.NewData += new DetectorBase.DataArrived(detector_NewData);
             m_detector.SetRange((byte)4, 400, 0);

@@ -7,7 +7,7 @@ namespace ObteLix.GuiServices
     /// Reports whether a keyboard is present, either from the shell registry value or from the OS
     /// keyboard status flags.
     /// </summary>
-    public class Keyboard
+    public partial class Keyboard
     {
         [DllImport("coredll.dll")]
         public static extern uint GetKeyboardStatus();

@@ -1,0 +1,12 @@
+using System;
+
+namespace ObteLix.GuiServices
+{
+	public partial class ZeroManager
+	{
+		private void getOffsetLeakage()
+		{
+			Measurement.WriteOffsets(m_Manager, Offset, Leakage);
+		}
+	}
+}
