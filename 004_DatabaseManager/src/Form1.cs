@@ -63,6 +63,11 @@ namespace DatabaseManager
 
         internal static bool createDBError = false;
 
+		public Form1()
+		{
+			InitializeComponent();
+		}
+
 		protected override void Dispose( bool disposing )
 		{
 			base.Dispose( disposing );
@@ -221,13 +226,16 @@ namespace DatabaseManager
 			Application.DoEvents();
 
 			// Create a database 
+			string oldFile = SystemSettings.DatabaseFile;
+			SystemSettings.DatabaseFile = filepath;
 			DBCreator.CreateObteLixSDF();
 			// Closing the wait form ends the message loop started in StartWait. The stored path
 			// changes only if creation reported no error.
-			this.Invoke(new EventHandler(wait.EndWait));
+			while (wait == null || !wait.IsHandleCreated) Thread.Sleep(50);
+			wait.Invoke(new EventHandler(wait.EndWait));
 
 			// Change the database
-			if (!createDBError && (SystemSettings.DatabaseFile != filepath)) SystemSettings.DatabaseFile = filepath;
+			if (createDBError) SystemSettings.DatabaseFile = oldFile;
 		}
 
 		/// <summary>

@@ -17,7 +17,7 @@ namespace DatabaseManager
 		private OpenNETCF.Windows.Forms.ProgressBarEx progressBarEx1;
 		private System.Windows.Forms.Panel panel1;
 		private int counter;
-		private System.Threading.Timer waitTimer;
+		private System.Windows.Forms.Timer waitTimer;
 
 		// Constructor
 		public frmWait()
@@ -54,9 +54,11 @@ namespace DatabaseManager
 			progressBarEx1.Minimum = 0;
 			progressBarEx1.Maximum = 10;
 			progressBarEx1.Value = 1;
-			TimerCallback timerDelegate = new TimerCallback(UpdateProgressBar);
-			// The first tick comes after 500 ms, then one tick every 500 ms.
-			waitTimer = new System.Threading.Timer(timerDelegate, null, 500, 500);
+			// The first tick comes after 500 ms, then one tick every 500 ms, on this form's thread.
+			waitTimer = new System.Windows.Forms.Timer();
+			waitTimer.Interval = 500;
+			waitTimer.Tick += new EventHandler(UpdateProgressBar);
+			waitTimer.Enabled = true;
 		}
 
 		/// <summary>
@@ -121,7 +123,7 @@ namespace DatabaseManager
 			this.Close();
 		}
 
-        protected void UpdateProgressBar(object o)
+        protected void UpdateProgressBar(object o, EventArgs e)
         {
             counter++;
             // Values run 1..10 and then wrap to 0, staying within Minimum 0 and Maximum 10.

@@ -16,10 +16,10 @@ namespace ObteLix
 		private System.Windows.Forms.ListView listView1;
 		private System.Windows.Forms.TabPage tabPage2;
 		private bool bypass = false;
-		private string[] exeFileArr1 = { @"File Store\7600\DataAnalysisApp.exe", @"File Store\7600\ProcedureDefinitionApp.exe", @"File Store\7600\ProcedureMeasure.exe", @"File Store\7600\QuickMeasure.exe", @"Windows\cerdisp.exe"};
+		private string[] exeFileArr1 = { @"\File Store\7600\DataAnalysisApp.exe", @"\File Store\7600\ProcedureDefinitionApp.exe", @"\File Store\7600\ProcedureMeasure.exe", @"\File Store\7600\QuickMeasure.exe", @"Windows\cerdisp.exe"};
 		private System.Windows.Forms.Button btnLogOff;
 		private System.Windows.Forms.Timer timer1;
-		private string[,] exeFileArr2 =  { {@"File Store\Control Panel\BriteCtl.exe", ""}, {@"File Store\Control Panel\CalTAP.exe", ""}, {@"File Store\Control Panel\DatabaseManager.exe", ""}, {@"Windows\ctlpnl.exe", @"Windows\clock.cpl"}, {@"Windows\ctlpnl.exe", @"Windows\cplmain.cpl ,7"}, {@"Windows\ctlpnl.exe", @"Windows\cplmain.cpl ,2"}, {@"Windows\ctlpnl.exe", @"Windows\cplmain.cpl ,8"}, {@"Windows\connpnl.cpl", " "}, {@"Windows\ctlpnl.exe", @"Windows\cplmain.cpl ,9"}, {@"Windows\ctlpnl.exe", @"Windows\cplmain.cpl ,5"}, {@"Windows\ctlpnl.exe", @"Windows\intll.cpl ,0"}, {@"Windows\ctlpnl.exe", @"Windows\cplmain.cpl ,9"}, {@"Windows\ctlpnl.exe", @"Windows\cplmain.cpl ,6"}, {@"File Store\Control Panel\UnitInfo.exe", ""}, {@"Windows\ctlpnl.exe", @"Windows\cplmain.cpl ,10"} };
+		private string[,] exeFileArr2 =  { {@"\File Store\Control Panel\BriteCtl.exe", ""}, {@"\File Store\Control Panel\CalTAP.exe", ""}, {@"\File Store\Control Panel\DatabaseManager.exe", ""}, {@"Windows\ctlpnl.exe", @"Windows\clock.cpl"}, {@"Windows\ctlpnl.exe", @"Windows\cplmain.cpl ,7"}, {@"Windows\ctlpnl.exe", @"Windows\cplmain.cpl ,2"}, {@"Windows\ctlpnl.exe", @"Windows\cplmain.cpl ,8"}, {@"Windows\connpnl.cpl", " "}, {@"Windows\ctlpnl.exe", @"Windows\cplmain.cpl ,9"}, {@"Windows\ctlpnl.exe", @"Windows\cplmain.cpl ,5"}, {@"Windows\ctlpnl.exe", @"Windows\intll.cpl ,0"}, {@"Windows\ctlpnl.exe", @"Windows\cplmain.cpl ,9"}, {@"Windows\ctlpnl.exe", @"Windows\cplmain.cpl ,6"}, {@"\File Store\Control Panel\UnitInfo.exe", ""}, {@"Windows\ctlpnl.exe", @"Windows\cplmain.cpl ,10"} };
 
 		public frmAdministrator()
 		{

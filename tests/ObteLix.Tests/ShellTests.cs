@@ -1,0 +1,145 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+using static ObteLix.Tests.TestDatabase;
+
+namespace ObteLix.Tests
+{
+	/// <summary>
+	/// Answers the windows that a job opens modally on this thread: every 100 ms the topmost one is
+	/// handed to act, from the window's own queue so that act may open the next (a message box's
+	/// text is Text(box)).
+	/// </summary>
+	internal sealed class Answering : IDisposable
+	{
+		readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+		readonly List<Form> acting = new List<Form>();
+
+		public Answering(Action<Form> act)
+		{
+			timer.Interval = 100;
+			timer.Tick += delegate
+			{
+				Form top = null;
+				foreach (Form f in new ArrayList(Application.OpenForms))
+					if (f.Visible && f.Modal)
+						top = f;
+				if (top != null && !acting.Contains(top))
+				{
+					acting.Add(top);
+					top.BeginInvoke((MethodInvoker)delegate { act(top); acting.Remove(top); });
+				}
+			};
+			timer.Start();
+		}
+
+		public static string Text(Form box)
+		{
+			FieldInfo text = box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+			return text == null ? box.GetType().Name : (string)text.GetValue(box);
+		}
+
+		public void Dispose()
+		{
+			timer.Dispose();
+		}
+	}
+
+	public class ShellTests
+	{
+		static void SetPassword(string password, bool logonRequired)
+		{
+			frmSetPassword f = new frmSetPassword();
+			Field<TextBox>(f, "txtNewPsw").Text = password;
+			Field<TextBox>(f, "txtConfirmPsw").Text = password;
+			Field<CheckBox>(f, "chkLogonRequired").Checked = logonRequired;
+			Click(f, "btnOK_Click");
+		}
+
+		[Fact]
+		public void AdministratorLogOnAsksForThePasswordSet()
+		{
+			SetPassword("7600", true);
+			Dispatcher shell = new Dispatcher();
+			Click(shell, "Dispatcher_Load");	// a new start reads the flag
+			List<string> seen = new List<string>();
+			string typed = "wrong";
+			using (new Answering(f =>
+			{
+				if (!(f is frmPassword))
+				{
+					seen.Add(f is frmAdministrator ? "Administrator" : Answering.Text(f));
+					f.DialogResult = DialogResult.Cancel;
+				}
+				else if (seen.Contains(typed))
+					f.DialogResult = DialogResult.Cancel;
+				else
+				{
+					seen.Add(typed);
+					Field<TextBox>(f, "txtPassword").Text = typed;
+					Click(f, "btnOK_Click");
+				}
+			}))
+			{
+				Click(shell, "btnAdmin_Click");
+				Assert.Equal(new[] { "wrong", "Password is not correct." }, seen);
+				seen.Clear();
+				typed = "7600";
+				Click(shell, "btnAdmin_Click");
+				Assert.Equal(new[] { "7600", "Administrator" }, seen);
+			}
+			SetPassword("", false);
+		}
+
+		[Fact]
+		public void AdministratorListStartsDatabaseManager()
+		{
+			// DatabaseManager at its device place, as ./start lays it out.
+			string repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+			if (!Directory.Exists("/File Store"))
+			{
+				Directory.CreateDirectory(repo + "/device/File Store");
+				System.Diagnostics.Process.Start("ln", "-s '" + repo + "/device/File Store' '/File Store'").WaitForExit();
+			}
+			Directory.CreateDirectory("/File Store/Control Panel");
+			foreach (string file in Directory.GetFiles(repo + "/004_DatabaseManager/bin/Debug"))
+				File.Copy(file, "/File Store/Control Panel/" + Path.GetFileName(file), true);
+
+			// The program it starts is found among this process's children, and closed.
+			string started = null;
+			string me = System.Diagnostics.Process.GetCurrentProcess().Id.ToString();
+			Thread watch = new Thread(() =>
+			{
+				for (int i = 0; i < 300 && started == null; i++, Thread.Sleep(100))
+					foreach (string proc in Directory.GetDirectories("/proc"))
+						try
+						{
+							string cmd = File.ReadAllText(proc + "/cmdline").Replace('\0', ' ');
+							if (cmd.Contains("DatabaseManager.exe") && File.ReadAllText(proc + "/stat").Split(')')[1].Split(' ')[2] == me)
+							{
+								started = cmd;
+								System.Diagnostics.Process.GetProcessById(int.Parse(Path.GetFileName(proc))).Kill();
+							}
+						}
+						catch (Exception) { }
+			});
+			watch.Start();
+			frmAdministrator admin = new frmAdministrator();
+			admin.Show();
+			Field<TabControl>(admin, "tabControl1").SelectedIndex = 1;
+			ListView list = Field<ListView>(admin, "listView2");
+			admin.GetType().GetField("bypass", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(admin, false);
+			list.Items[2].Selected = true;	// Database
+			using (new Answering(f => { started = Answering.Text(f); f.Close(); }))
+				admin.GetType().GetMethod("listView2_ItemActivate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(admin, new object[] { list, EventArgs.Empty });
+			watch.Join();
+			admin.Close();
+			Assert.Contains("/File Store/Control Panel/DatabaseManager.exe", started);
+		}
+	}
+}
