@@ -38,6 +38,21 @@ namespace Calibration
 		}
 
 		// ---------------------------- properties
+		private static CalibrationManager instance;
+
+		/// <summary>
+		/// The one manager of the program, made on first use.
+		/// </summary>
+		public static CalibrationManager Instance
+		{
+			get
+			{
+				if (instance == null)
+					instance = new CalibrationManager();
+				return instance;
+			}
+		}
+
 		public double ADCF
 		{
 			get

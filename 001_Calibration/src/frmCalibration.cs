@@ -75,6 +75,12 @@ namespace Calibration
 			InitializeComponent();
 
             m_Manager = CalibrationManager.Instance;
+
+            m_detector = DetectorFactory.getDetector(SystemSettings.DetectorType);
+            m_detector.PortName = "COM2:";
+            m_detector.Connect();
+            m_detector.OnMeasurementComplete += new DetectorBase.MeasurementComplete(detector_MeasurementComplete);
+            checkStartStatus();
         }
 
         /// <summary>
@@ -207,8 +213,7 @@ namespace Calibration
             if (startError)
             {
                 m_detector.Disconnect();
-                m_detector.Dispose();
-                Close();
+                BeginInvoke(new MethodInvoker(Close));
             }          
 
             else
@@ -219,7 +224,7 @@ namespace Calibration
                 {
                     m_detector.Disconnect();
                     EnterInfo.Close();
-                    Close();
+                    BeginInvoke(new MethodInvoker(Close));
                 }
                 else
                     EnterInfo.Close();
@@ -264,9 +269,9 @@ namespace Calibration
                     // otherwise it goes to the internal file store. The file is named after the
                     // serial number entered in frmInfo.
                     if (i == names.Length)
-                        calResultFileName = "File Store";
+                        calResultFileName = "\\File Store";
                     else
-                        calResultFileName = "Storage Card";
+                        calResultFileName = "\\Storage Card";
                     
                     calResultFileName += @"\";
                     calResultFileName = calResultFileName + frmInfo.strSN + ".csv";
@@ -314,8 +319,8 @@ namespace Calibration
                     m_Series = 0;
                     m_Manager.m_CalData.Clear();
                     
-                    m_detector.StartTrigger = ObteLix.Detector.Trigger.Internal;
-                    m_detector.StopTrigger = ObteLix.Detector.Trigger.Internal;
+                    m_detector.StartTrigger = ObteLix.Detector.Trigger.Manual;
+                    m_detector.StopTrigger = ObteLix.Detector.Trigger.Manual;
                     // Every start adds a handler. Each end path in detector_OnMeasurementComplete
                     // removes it again, so a second run does not deliver each frame twice.
                     m_detector.NewData += new ObteLix.Detector.DetectorBase.DataArrived(detector_OnData);
@@ -353,8 +358,8 @@ namespace Calibration
                 m_Series = 0;
                 m_Manager.m_CalData.Clear();
 
-                m_detector.StartTrigger = ObteLix.Detector.Trigger.Internal;
-                m_detector.StopTrigger = ObteLix.Detector.Trigger.Internal;
+                m_detector.StartTrigger = ObteLix.Detector.Trigger.Manual;
+                m_detector.StopTrigger = ObteLix.Detector.Trigger.Manual;
                 m_detector.NewData += new ObteLix.Detector.DetectorBase.DataArrived(detector_OnData);
                 m_detector.SetRange(4, (ushort)FrameRates[1], 0);
                 m_detector.StartMeasurement();
@@ -815,8 +820,8 @@ namespace Calibration
                 m_Manager.m_ZeroData[0].Clear();
                 m_Manager.m_ZeroData[1].Clear();
 
-                m_detector.StartTrigger = ObteLix.Detector.Trigger.Internal;
-                m_detector.StopTrigger = ObteLix.Detector.Trigger.Internal;
+                m_detector.StartTrigger = ObteLix.Detector.Trigger.Manual;
+                m_detector.StopTrigger = ObteLix.Detector.Trigger.Manual;
                 m_detector.NewData += new ObteLix.Detector.DetectorBase.DataArrived(detector_NewData);
                 m_detector.SetRange(4, 400, 0);
                 m_Series = 0;
@@ -949,7 +954,6 @@ namespace Calibration
 		private void frmCalibration_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
             m_detector.Disconnect();
-			Close();
 		}
 
         /// <summary>
@@ -969,6 +973,14 @@ namespace Calibration
 
             sp.SoundLocation = filepath;            
             sp.PlaySync();            
+        }
+
+        /// <summary>
+        /// Runs on the detector's thread and hands the completion on to the UI thread.
+        /// </summary>
+        private void detector_MeasurementComplete()
+        {
+            this.Invoke(new MethodInvoker(detector_OnMeasurementComplete));
         }
 
         /// <summary>
@@ -1066,19 +1078,19 @@ namespace Calibration
                     errorStop = false;
                     m_CalibrationState = StateZero;
                     m_detector.NewData -= new ObteLix.Detector.DetectorBase.DataArrived(detector_OnData);
-                    this.Invoke(new EventHandler(fwm.EndWait));
+                    fwm.Invoke(new EventHandler(fwm.EndWait));
                 }
                 else if ((m_Manager.m_CalData.seriesAverage >= m_Manager.m_CalData.dataMin[1, 1]) &&
                     (m_Manager.m_CalData.seriesAverage <= m_Manager.m_CalData.dataMax[1, 1]))  
                 {
                     m_CalibrationState = StateCalibration;
                     m_detector.NewData -= new ObteLix.Detector.DetectorBase.DataArrived(detector_OnData);
-                    this.Invoke(new EventHandler(fwm.EndWait));
+                    fwm.Invoke(new EventHandler(fwm.EndWait));
                     this.Invoke(new EventHandler(this.btnCalibrate_Click));
                 }
                 else if(m_Series == 2)
                 {
-                    this.Invoke(new EventHandler(fwm.EndWait));
+                    fwm.Invoke(new EventHandler(fwm.EndWait));
                     Application.DoEvents();
                 
                     if (MessageBox.Show("Two attempts (" + saveAverage.ToString("F4") + ", " + m_Manager.m_CalData.seriesAverage.ToString("F4") +

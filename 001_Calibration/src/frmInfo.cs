@@ -50,6 +50,11 @@ namespace Calibration
 		public static extern int RegFlushKey(IntPtr hKey);
 
 
+		public frmInfo()
+		{
+			InitializeComponent();
+		}
+
 		protected override void Dispose( bool disposing )
 		{
 			base.Dispose( disposing );
@@ -391,8 +396,8 @@ namespace Calibration
 					Key = parentkey.CreateSubKey("Source");
 					Key.SetValue("Source0",m_PendingData.Tables["Cal"].Rows[0].ItemArray.GetValue(0));
 					Key.SetValue("Source1",m_PendingData.Tables["Cal"].Rows[0].ItemArray.GetValue(1));
-					Key.SetValue("Source2",m_PendingData.Tables["Cal"].Rows[0].ItemArray.GetValue(2));
-					Key.SetValue("Source3",m_PendingData.Tables["Cal"].Rows[0].ItemArray.GetValue(3));
+					Key.SetValue("Source2",m_PendingData.Tables["Cal"].Rows[0].ItemArray.GetValue(3));
+					Key.SetValue("Source3",m_PendingData.Tables["Cal"].Rows[0].ItemArray.GetValue(2));
 					for(int i=0;i<10;i++)
 						Key.SetValue("SourceData"+i,m_PendingData.Tables["Cal"].Rows[0].ItemArray.GetValue(i+4));
 

@@ -62,6 +62,12 @@ namespace ObteLix
         }
 
 
+        public frmCalTAP()
+        {
+            InitializeComponent();
+            tp = new ObteLix.TAPDriver();
+        }
+
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);

@@ -52,6 +52,13 @@ namespace OpenNETCF.Windows.Forms
 			get { return (DateTimePickerFormat)base.Format; }
 			set { base.Format = (System.Windows.Forms.DateTimePickerFormat)value; }
 		}
+
+		// Text that is not a date in the picker's format (a designer name) leaves the value as it is.
+		public override string Text
+		{
+			get { return base.Text; }
+			set { try { base.Text = value; } catch (FormatException) { } }
+		}
 	}
 
 	// Plays a wave file given by its device path; a missing file or no sound device is ignored.
