@@ -154,6 +154,7 @@ namespace ObteLix
             this.lv.Columns.Add(this.columnPassFail);
             this.lv.Columns.Add(this.columnExposureID);
             this.lv.FullRowSelect = true;
+            this.lv.MultiSelect = false;
             this.lv.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.Nonclickable;
             this.lv.Location = new System.Drawing.Point(5, 45);
             this.lv.Size = new System.Drawing.Size(310, 135);
@@ -522,21 +523,5 @@ namespace ObteLix
             }
             return SelectedIndex;
         }
-    }
-
-    class ScheduledExpDefsComparer : IComparer
-    {
-        #region IComparer Members
-
-        public int Compare(object x, object y)
-        {
-            // Orders definitions by their position in today's schedule. Both sides read the day
-            // separately, so a sort that runs across midnight could compare positions from two
-            // different days.
-            return ((ExposureDefsRow)x).Schedule[System.DateTime.Now.DayOfWeek].Position -
-                   ((ExposureDefsRow)y).Schedule[System.DateTime.Now.DayOfWeek].Position;
-        }
-
-        #endregion
     }
 }

@@ -712,7 +712,7 @@ namespace ObteLix
 			else if (radioStopThreshold.Checked)
 				edrow.StopTrig = MeasurementTriggers.Threshold;
 			else
-				edrow.StopTrig = MeasurementTriggers.Timed;
+				edrow.StopTrig = MeasurementTriggers.TimeLimit;
 		}
 
 		private void GetCalculationSettings()
@@ -956,7 +956,7 @@ namespace ObteLix
 				case MeasurementTriggers.Threshold:
 					lblStopTrigger.Text = "Stop at " + edrow.DoseThreshold.ToString() + " cGy";
 					break;
-				case MeasurementTriggers.Timed:
+				case MeasurementTriggers.TimeLimit:
 					lblStopTrigger.Text = "Stop after " + edrow.TimeLimit.ToString() + " seconds";
 					break;
 			}
