@@ -3,10 +3,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 
-using ObteLix.Common;
-using ObteLix.Database;
-using ObteLix.Forms;
-
 namespace DataAnalysisApp
 {
 	/// <summary>

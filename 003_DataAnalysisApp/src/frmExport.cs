@@ -6,6 +6,7 @@ using System.IO;
 using OpenNETCF.Drawing.Imaging;
 using OpenNETCF.Win32;
 using ObteLix.GuiServices;
+using DatabaseManager;
 using ObteLix.ServiceLayer;
 
 

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using ObteLix.ServiceLayer;
 using ObteLix.GuiServices;
+using DatabaseManager;
 
 
 // Display the exposure test results

@@ -299,13 +299,13 @@ namespace DataAnalysisApp
 					{
 						case TrendParameter.FlatnessX:
 							p.Value = (float)er.FlatnessX;
-							// Flatness and symmetry limits under MethodN are centred on 100.
+							// Flatness and symmetry limits under IEC are centred on 100.
 							// Otherwise they are centred on 0. For example, a FlatPct of 3 gives
-							// 97..103 under MethodN and -3..3 otherwise. A zero percentage draws
+							// 97..103 under IEC and -3..3 otherwise. A zero percentage draws
 							// no limit line.
 							if (er.FlatPct != 0.0) 
 							{
-								if (er.CalculationMethod == CalculationMethods.MethodN) 
+								if (er.CalculationMethod == CalculationMethods.IEC) 
 								{
 									p.ErrorMax = (float)er.FlatPct + 100;
 									p.ErrorMin = (float)(100-er.FlatPct);
@@ -323,7 +323,7 @@ namespace DataAnalysisApp
 							p.Value = (float)er.FlatnessY;
 							if (er.FlatPct != 0.0) 
 							{
-								if (er.CalculationMethod == CalculationMethods.MethodN) 
+								if (er.CalculationMethod == CalculationMethods.IEC) 
 								{
 									p.ErrorMax = (float)er.FlatPct + 100;
 									p.ErrorMin = (float)(100-er.FlatPct);
@@ -341,7 +341,7 @@ namespace DataAnalysisApp
 							p.Value = (float)er.SymmetryX;
 							if (er.SymmPct != 0.0) 
 							{
-								if (er.CalculationMethod == CalculationMethods.MethodN) 
+								if (er.CalculationMethod == CalculationMethods.IEC) 
 								{
 									p.ErrorMax = (float)er.SymmPct + 100;
 									p.ErrorMin = (float)(100 - er.SymmPct);
@@ -359,7 +359,7 @@ namespace DataAnalysisApp
 							p.Value = (float)er.SymmetryY;
 							if (er.SymmPct != 0.0) 
 							{
-								if (er.CalculationMethod == CalculationMethods.MethodN) 
+								if (er.CalculationMethod == CalculationMethods.IEC) 
 								{
 									p.ErrorMax = (float)er.SymmPct + 100;
 									p.ErrorMin = (float)(100 - er.SymmPct);

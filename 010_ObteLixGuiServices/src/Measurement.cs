@@ -153,6 +153,8 @@ namespace ObteLix.GuiServices
 			m_ZeroDlg = new frmZero();
 
 			detector.OnMeasurementComplete += new DetectorBase.MeasurementComplete(detector_OnMeasurementComplete);
+			// Detector events are Invoked on this form, which callers may use before showing it.
+			CreateHandle();
 		}
 
 
@@ -1302,8 +1304,6 @@ namespace ObteLix.GuiServices
 
 		private void InternalZero()
 		{
-			// Detector events are Invoked on this form, which callers may zero before showing it.
-			if (!IsHandleCreated) CreateHandle();
 			Offset = new double[10];
 			Leakage = new double[10];
 

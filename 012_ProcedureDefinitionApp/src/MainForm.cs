@@ -3,8 +3,6 @@ using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 using ObteLix.GuiServices.Forms;
-using ObteLix.GuiServices.Fields;
-using ObteLix.Geom;
 using ObteLix.ServiceLayer;
 
 namespace ProcedureDefinitionApp
