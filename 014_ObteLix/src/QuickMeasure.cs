@@ -657,15 +657,15 @@ namespace ObteLix
 			txtStopTime.Text = key.GetValue("StopTime", "5").ToString();
 	
 			// The binding is added before the saved ID is assigned, so the selection is written
-			// through to ExpDef.ScaleFactorID. The refresh below then makes the combo show it.
+			// through to ExpDef.ScaleFactorID. The refresh comes first: on Mono it clears the selection.
 			cboScaleFactor.DataBindings.Add("SelectedValue", measure.ExpDef, "ScaleFactorID");
 			try
 			{
 				// A missing or malformed saved ID throws, and the catch keeps whatever selection
 				// the binding gives.
-				cboScaleFactor.SelectedValue = new System.Guid(key.GetValue("ScaleFactorID", "00000000-0000-0000-0000-000000000001").ToString());
 				CurrencyManager cm = (CurrencyManager)cboScaleFactor.BindingContext[theScaleFactorsTable];
 				cm.Refresh();
+				cboScaleFactor.SelectedValue = new System.Guid(key.GetValue("ScaleFactorID", "00000000-0000-0000-0000-000000000001").ToString());
 			}
 			catch
 			{

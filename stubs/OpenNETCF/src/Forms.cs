@@ -104,7 +104,8 @@ namespace OpenNETCF.Windows.Forms
 
 		public static IntPtr GetHWnd(Control ctl)
 		{
-			return ctl.Handle;
+			// Asking for the handle would create a hidden control's window early (Mono then never shows it).
+			return ctl.IsHandleCreated ? ctl.Handle : IntPtr.Zero;
 		}
 
 		// Window styles belong to the host's window manager: nothing to change.
