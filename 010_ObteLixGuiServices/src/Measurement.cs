@@ -153,8 +153,6 @@ namespace ObteLix.GuiServices
 			m_ZeroDlg = new frmZero();
 
 			detector.OnMeasurementComplete += new DetectorBase.MeasurementComplete(detector_OnMeasurementComplete);
-			// Detector events are Invoked on this form, which callers may use before showing it.
-			CreateHandle();
 		}
 
 
@@ -1116,6 +1114,9 @@ namespace ObteLix.GuiServices
 
 		public void Start()
 		{
+			// Detector events are Invoked on this form, which callers may use before showing it
+			// (made here, not earlier, so that the form opens above its caller).
+			if (!IsHandleCreated) CreateHandle();
 			// Check if high voltage is on.
 			// In case there is no HV, warn the user.
 			replyStatus stat = detector.GetStatus();
@@ -1304,6 +1305,7 @@ namespace ObteLix.GuiServices
 
 		private void InternalZero()
 		{
+			if (!IsHandleCreated) CreateHandle();
 			Offset = new double[10];
 			Leakage = new double[10];
 
