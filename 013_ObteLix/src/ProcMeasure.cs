@@ -285,6 +285,7 @@ namespace ObteLix
 
 					ExposuresRow expRow = Exposures.FindByID(guidExp);
 					expRow.Delete();
+					PopulateListViews();
 				}
 			}
 

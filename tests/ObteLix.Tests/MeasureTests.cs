@@ -220,6 +220,12 @@ namespace ObteLix.Tests
 			Assert.InRange(today[0].Chamber8, 50, 56);
 			Assert.True(today[0].FlatXPass && today[0].FlatYPass && today[0].SymmXPass && today[0].SymmYPass && today[0].CaxPass);
 			Assert.Equal("Passed", list.Items[0].SubItems[2].Text);
+			// Yes to overwriting deletes the exposure: a cancelled setup leaves the row without one.
+			list.Items[0].Selected = true;
+			using (new Answering(f => f.DialogResult = f is MeasureConfig ? DialogResult.Cancel : DialogResult.Yes))
+				Click(form, "btnPerform_Click");
+			Assert.Equal(0, Exposures.Get(def.ID, DateTime.Now).Count);
+			Assert.Equal(2, list.Items[0].SubItems.Count);
 			form.Dispose();
 		}
 
