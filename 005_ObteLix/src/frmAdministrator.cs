@@ -225,29 +225,32 @@ namespace ObteLix
 			// Run an executable..
 			ListView lv = (ListView)sender;
 			if (lv.SelectedIndices[0] < lv.Items.Count)
+				Launch(exeFileArr1[lv.SelectedIndices[0]], lv.SelectedIndices[0] == 4);
+		}
+
+		/// <summary>
+		/// Runs one of the user programs (frmUser launches them the same way); a shell-executed
+		/// one is not waited for.
+		/// </summary>
+		internal static void Launch(string exeLoc, bool shellExecute)
+		{
+			if (!System.IO.File.Exists(exeLoc))
+				MessageBox.Show("The executable does not exist.");
+			else
 			{
-				string exeLoc = exeFileArr1[lv.SelectedIndices[0]];
-				if (!System.IO.File.Exists(exeLoc))
-					MessageBox.Show("The executable does not exist.");
-				else
+				try
 				{
-					try
-					{
-						ProcessStartInfo p1 = new ProcessStartInfo(exeLoc);
-						if (lv.SelectedIndices[0] == 4)
-							p1.UseShellExecute = true;
-						else
-							p1.UseShellExecute = false;
-						Process p2 = new Process();
-						p2.StartInfo = p1;
-						p2.Start();
-						if (lv.SelectedIndices[0] != 4)
-							p2.WaitForExit();
-					}
-					catch (Exception eek)
-					{
-						MessageBox.Show(eek.Message);
-					}
+					ProcessStartInfo p1 = new ProcessStartInfo(exeLoc);
+					p1.UseShellExecute = shellExecute;
+					Process p2 = new Process();
+					p2.StartInfo = p1;
+					p2.Start();
+					if (!shellExecute)
+						p2.WaitForExit();
+				}
+				catch (Exception eek)
+				{
+					MessageBox.Show(eek.Message);
 				}
 			}
 		}

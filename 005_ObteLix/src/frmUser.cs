@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Resources;
-using OpenNETCF.Diagnostics;
 
 namespace ObteLix
 {
@@ -66,7 +65,7 @@ namespace ObteLix
 			this.Controls.Add(this.tabControl1);
 			this.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular);
 			this.MinimizeBox = false;
-			this.Text = "         Double Check® Pro - Daily User";
+			this.Text = "         ObteLix - Daily User";
 			this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
 		}
 
@@ -78,25 +77,7 @@ namespace ObteLix
 			timer1.Enabled = true;
 
 			// Run an executable..
-			string exeLoc = exeFileArr1[((ListView)sender).SelectedIndices[0]];
-			if (!System.IO.File.Exists(exeLoc))
-				MessageBox.Show("The executable does not exist.");
-			else
-			{
-				try
-				{
-					ProcessStartInfo p1 = new ProcessStartInfo(exeLoc);
-					p1.UseShellExecute = false;
-					Process p2 = new Process();
-					p2.StartInfo = p1;
-					p2.Start();
-					p2.WaitForExit();
-				}
-				catch (Exception eek)
-				{
-					MessageBox.Show(eek.Message);
-				}
-			}
+			frmAdministrator.Launch(exeFileArr1[((ListView)sender).SelectedIndices[0]], false);
 		}
 
 		private void btnLogOff_Click(object sender, System.EventArgs e)
