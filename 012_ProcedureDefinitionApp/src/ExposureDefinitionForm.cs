@@ -108,31 +108,30 @@ namespace ProcedureDefinitionApp
 
 		private TextBox AddField(Control page, string caption, int column, int row)
 		{
-			Label label = new Label();
-			label.Text = caption;
-			label.Location = new Point(4 + column * 153, 6 + row * 23);
-			label.Size = new Size(66, 15);
-			TextBox box = new TextBox();
-			box.Location = new Point(70 + column * 153, 3 + row * 23);
-			box.Size = new Size(80, 21);
-			page.Controls.Add(label);
-			page.Controls.Add(box);
-			return box;
+			return (TextBox)AddLabelled(page, caption, column, row, new TextBox());
 		}
 
 		private ComboBox AddChoice(Control page, string caption, int column, int row)
+		{
+			ComboBox combo = (ComboBox)AddLabelled(page, caption, column, row, new ComboBox());
+			combo.DropDownStyle = ComboBoxStyle.DropDownList;
+			return combo;
+		}
+
+		/// <summary>
+		/// Puts a caption and its box in the given cell of the page's two-column grid.
+		/// </summary>
+		private Control AddLabelled(Control page, string caption, int column, int row, Control box)
 		{
 			Label label = new Label();
 			label.Text = caption;
 			label.Location = new Point(4 + column * 153, 6 + row * 23);
 			label.Size = new Size(66, 15);
-			ComboBox combo = new ComboBox();
-			combo.DropDownStyle = ComboBoxStyle.DropDownList;
-			combo.Location = new Point(70 + column * 153, 3 + row * 23);
-			combo.Size = new Size(80, 21);
+			box.Location = new Point(70 + column * 153, 3 + row * 23);
+			box.Size = new Size(80, 21);
 			page.Controls.Add(label);
-			page.Controls.Add(combo);
-			return combo;
+			page.Controls.Add(box);
+			return box;
 		}
 
 		private CheckBox AddCheck(Control page, string caption, int column, int row)
