@@ -216,7 +216,7 @@ namespace ObteLix.GuiServices
 			if (listView.Items[listView.SelectedIndices[0]].ImageIndex == 1)
 			{
 				// The trailing separator makes GetDirectoryName return the folder itself. For
-				// example, "Storage Card\Docs\" gives "Storage Card\Docs".
+				// example, "Storage Card/Docs/" gives "Storage Card/Docs".
 				this.CurrentDirectory = System.IO.Path.GetDirectoryName(CurrentDirectory + "/" + listView.Items[listView.SelectedIndices[0]].Text + "/");
 				PopulateListView();
 			}
@@ -254,8 +254,8 @@ namespace ObteLix.GuiServices
 
 		public	string	FullPath
 		{
-			// For example, "Storage Card\Docs" and "a.txt" give the full path of "Storage
-			// Card\Docs\a.txt".
+			// For example, "Storage Card/Docs" and "a.txt" give the full path of "Storage
+			// Card/Docs/a.txt".
 			get{return System.IO.Path.GetFullPath(CurrentDirectory + "/" + FileName);}
 			set
 			{
