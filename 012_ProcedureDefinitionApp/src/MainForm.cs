@@ -585,6 +585,9 @@ namespace ProcedureDefinitionApp
 			
 			CurrencyManager cm2 = (CurrencyManager) comboMachineSchedule.BindingContext[theMachines];
 			cm2.Refresh();
+			// After the refresh both combos show a machine once one exists.
+			if(comboMachine.SelectedIndex == -1 && cm1.Count > 0) comboMachine.SelectedIndex = 0;
+			if(comboMachineSchedule.SelectedIndex == -1 && cm2.Count > 0) comboMachineSchedule.SelectedIndex = 0;
 			
 			
 			Cursor.Current= Cursors.Default;

@@ -7,6 +7,7 @@ using ObteLix.ServiceLayer;
 using ObteLix.Util;
 using ProcedureDefinitionApp;
 using Xunit;
+using static ObteLix.Tests.TestDatabase;
 
 namespace ObteLix.Tests
 {
@@ -127,6 +128,24 @@ namespace ObteLix.Tests
 			Assert.Equal(0.5, stored.FrameRate, 6);
 			Assert.Equal(MeasurementTriggers.TimeLimit, stored.StopTrig);
 			Assert.Equal(new Guid("00000000-0000-0000-0000-000000000002"), stored.PassFailCriteriaID);
+		}
+
+		[Fact]
+		public void MachinesAddedToAnEmptyListAreChosenForDefinitionsAndTheSchedule()
+		{
+			MachinesDataTable all = Machines.GetAll();
+			foreach (MachinesRow m in new System.Collections.ArrayList(all))
+				all.Delete(m.ID);
+			MainForm form = new MainForm();
+			form.Show();
+			foreach (string name in new string[] { "Linac N", "Linac M" })
+				using (new Answering(f => { Field<TextBox>(f, "txtName").Text = name; Click(f, "btnOK_Click"); }))
+					Click(form, "btnAddMachine_Click");
+			Assert.NotNull(Field<ComboBox>(form, "comboMachine").SelectedValue);
+			// The Schedule tab reads the schedule combo's machine.
+			Field<TabControl>(form, "tabControl1").SelectedIndex = 2;
+			Assert.Equal("Linac N", Field<ComboBox>(form, "comboMachineSchedule").Text);
+			form.Dispose();
 		}
 
 		[Fact]
