@@ -469,7 +469,6 @@ namespace Calibration
             string pressure = "Pressure,";
             string model = "Model,7600";
             string serialnumber = "Serial Number,";
-            Directory.SetCurrentDirectory(@"\My Documents");
 
             writedata = m_Manager.m_SourceDetails.Name + "," + m_Manager.m_SourceDetails.SerialNumber + "," + m_Manager.m_SourceDetails.CalDate.ToShortDateString() + "," +
                 m_Manager.m_SourceDetails.Decay + ",";

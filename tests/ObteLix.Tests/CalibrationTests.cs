@@ -14,13 +14,13 @@ namespace ObteLix.Tests
 	{
 		const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
 
-		// A manager loaded with a source of rate 13.7 per chamber, calibrated today.
-		static CalibrationManager Manager()
+		// A manager (a new one unless given) loaded with a source of rate 13.7 per chamber, calibrated today.
+		static CalibrationManager Manager(CalibrationManager m = null)
 		{
 			string file = Path.Combine(Path.GetTempPath(), "obtelix-source.csv");
 			File.WriteAllText(file, "Name,Serial,Date,HalfLife,R0,R1,R2,R3,R4,R5,R6,R7,R8,R9\r\n" +
 				"Sr90,S-1," + DateTime.Today.ToShortDateString() + ",5.271,13.7,13.7,13.7,13.7,13.7,13.7,13.7,13.7,13.7,13.7\r\n");
-			CalibrationManager m = new CalibrationManager();
+			m = m ?? new CalibrationManager();
 			m.Init(file);
 			return m;
 		}
@@ -74,6 +74,32 @@ namespace ObteLix.Tests
 			Assert.InRange(m.CoefficientB[0], 474, 476);
 			m.CalFactorValidate();
 			Assert.Equal("", m.InvalidString);
+		}
+
+		[Fact]
+		public void TheFileDialogStillReadsItsRootsAfterACalibrationIsSaved()
+		{
+			// The dialog's roots are relative, as on the device: here they are in the current directory.
+			string root = Path.Combine(Path.GetTempPath(), "CalibrationRoots-" + Guid.NewGuid()), cwd = Environment.CurrentDirectory;
+			Directory.CreateDirectory(Path.Combine(root, "File Store"));
+			File.WriteAllText(Path.Combine(root, "File Store", "source.csv"), "");
+			Environment.CurrentDirectory = root;
+			Environment.SetEnvironmentVariable("COM2", "127.0.0.1:" + new ObteLix.Stubs.DetectorDevice(new string[0]).Listen(0));
+			Manager(CalibrationManager.Instance);
+			frmCalibration form = new frmCalibration();
+			try
+			{
+				typeof(frmCalibration).GetField("calResultFileName", Private).SetValue(form, Path.Combine(root, "7600-1.csv"));
+				typeof(frmCalibration).GetMethod("saveToFile", Private).Invoke(form, null);
+				ListView files = (ListView)typeof(SaveAsDlg).GetField("listView", Private).GetValue(new SaveAsDlg());
+				Assert.Equal("source.csv", files.Items[0].Text);
+			}
+			finally
+			{
+				form.Dispose();
+				Environment.CurrentDirectory = cwd;
+				Directory.Delete(root, true);
+			}
 		}
 
 		[Fact]
