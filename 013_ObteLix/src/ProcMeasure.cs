@@ -347,6 +347,7 @@ namespace ObteLix
 			}
 			cfg.Dispose();
 
+			measure.Exposure.DateStamp = DateTime.Now;
 			if (measure.ShowDialog() == DialogResult.OK) 
 			{
                 Cursor.Current = Cursors.WaitCursor;

@@ -212,9 +212,17 @@ namespace ObteLix.Tests
 					machines.SelectedItem = m;
 			ListView list = Field<ListView>(form, "lv");
 			list.Items[0].Selected = true;
-			// OK to the setup shown, and Done once the results are in.
-			using (new Answering(f => { if (!(f is Measurement) || Field<Button>(f, "btnDone").Visible) f.DialogResult = DialogResult.OK; }))
+			// OK to the setup shown, and Done once the results are in (and the record sent).
+			DateTime start = DateTime.Now, stamp = default(DateTime);
+			using (new Answering(f =>
+			{
+				if (f is Measurement && Field<Button>(f, "btnDone").Visible)
+					stamp = ((Measurement)f).Exposure.DateStamp;
+				if (!(f is Measurement) || Field<Button>(f, "btnDone").Visible)
+					f.DialogResult = DialogResult.OK;
+			}))
 				Click(form, "btnPerform_Click");
+			Assert.InRange(stamp, start, DateTime.Now);
 			ExposuresDataTable today = Exposures.Get(def.ID, DateTime.Now);
 			Assert.Equal(1, today.Count);
 			Assert.InRange(today[0].Chamber8, 50, 56);
