@@ -162,7 +162,7 @@ namespace T128Control
 				(float)pntZero.X+(int)((lenXaxis-strSize.Width)/2.0f),
 				(float)pntZero.Y+(int)(xLabelDescOffset*2.0f+strSize.Height));
 			// limitHigh first accumulates the sum of all values of all sets, then becomes their
-			// average per point and finally the upper band edge.
+			// average and finally the upper band edge.
 			limitHigh = 0.0f;
 			for(a = 1; a <= numDataSets; a++)
 			{
@@ -189,7 +189,7 @@ namespace T128Control
 			if(flagLoad == false)
 			{
 				// Calculate avarage value
-				limitHigh /= numDataPoints;
+				limitHigh /= numDataPoints * numDataSets;
 			}
 			// Calculate 10% tolerance
 			limitLow = 0.9f * limitHigh;
