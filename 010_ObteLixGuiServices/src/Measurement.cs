@@ -1114,9 +1114,6 @@ namespace ObteLix.GuiServices
 
 		public void Start()
 		{
-			// Detector events are Invoked on this form, which callers may use before showing it
-			// (made here, not earlier, so that the form opens above its caller).
-			if (!IsHandleCreated) CreateHandle();
 			// Check if high voltage is on.
 			// In case there is no HV, warn the user.
 			replyStatus stat = detector.GetStatus();

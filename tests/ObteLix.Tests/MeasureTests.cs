@@ -85,7 +85,7 @@ namespace ObteLix.Tests
 
 		/// <summary>
 		/// QuickMeasure's settings (0.5 s frames, a manual start, the stop given, no air-density
-		/// correction) into its Measurement, which runs until the detector completes.
+		/// correction), measured as its Measure button measures.
 		/// </summary>
 		static Measurement Run(QuickMeasure form, string stop, string box, string value)
 		{
@@ -94,13 +94,11 @@ namespace ObteLix.Tests
 			Field<RadioButton>(form, stop).Checked = true;
 			Field<TextBox>(form, box).Text = value;
 			Field<CheckBox>(form, "chkUseADCF").Checked = false;
-			Click(form, "TabControl_Clicked");
 			Measurement measure = Field<Measurement>(form, "measure");
-			bool done = false;
-			measure.OnMeasurementComplete += delegate { done = true; };
 			Assert.True(measure.IsZeroed);
-			measure.Start();
-			Until(() => done, 20);
+			// OK to the start prompt, and Done once the results are in.
+			using (new Answering(f => { if (!(f is Measurement) || Field<Button>(f, "btnDone").Visible) f.DialogResult = DialogResult.OK; }))
+				Click(form, "btnMeasure_Click");
 			return measure;
 		}
 
