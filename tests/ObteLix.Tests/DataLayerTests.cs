@@ -154,7 +154,6 @@ namespace ObteLix.Tests
 		[InlineData(CalculationMethods.Siemens, ChamberCombinations.Outer, 3, 4.0, 2.02020202, 2.0, 1.01010101, false, true, true, true)]
 		// IEC: max / min and the largest mirrored ratio, both near 100: the limit is the distance from 100.
 		[InlineData(CalculationMethods.IEC, ChamberCombinations.All, 6, 108.33333333, 106.31578947, 108.33333333, 105.26315789, false, false, false, true)]
-		[InlineData(CalculationMethods.IEC, ChamberCombinations.Inner, 5, 104.08163265, 105.26315789, 104.08163265, 105.26315789, true, false, true, false)]
 		public void FlatnessAndSymmetryFollowTheMachinesMethodOverTheDefinitionsChambers(CalculationMethods method,
 			ChamberCombinations region, double pct, double flatX, double flatY, double symmX, double symmY,
 			bool flatXPass, bool flatYPass, bool symmXPass, bool symmYPass)

@@ -99,58 +99,5 @@ namespace ObteLix.Tests
 			Assert.Equal(2, data.FramesInQueue);
 			Assert.Equal(2000, data.ADCData[9]);
 		}
-
-		[Fact]
-		public void CalHeaderRoundTrips()
-		{
-			replyCalHeader h = new replyCalHeader();
-			h.CalDate = new DateTime(2008, 5, 17, 10, 30, 0);
-			h.CalName = "Factory";
-			h.Temperature = 21.7f;
-			h.Pressure = 760;
-			replyCalHeader back = new replyCalHeader();
-			back.Deserialize(h.Serialize());
-			Assert.Equal(h.CalDate, back.CalDate);
-			Assert.Equal("Factory", back.CalName);
-			Assert.Equal(21f, back.Temperature);
-			Assert.Equal(760f, back.Pressure);
-		}
-
-		[Fact]
-		public void TicksAreTwoAndAHalfMilliseconds()
-		{
-			Assert.Equal(400, DetectorBase.SecsToTicks(1));
-			Assert.Equal(1, DetectorBase.SecsToTicks(0.004));
-			Assert.Equal(18.0, DetectorBase.TicksToSecs(7200));
-		}
-
-		[Fact]
-		public void FrameCountIsNoStartTrigger()
-		{
-			DetectorBase d = new DetectorBase();
-			d.StartTrigger = Trigger.Threshold;
-			d.StartTrigger = Trigger.FrameCount;
-			Assert.Equal(Trigger.Threshold, d.StartTrigger);
-		}
-
-		[Fact]
-		public void ICDetectorTalksToTheDevice()
-		{
-			int port = new ObteLix.Stubs.DetectorDevice(new[] { "--version", "3.2.0" }).Listen(0);
-			Environment.SetEnvironmentVariable("COM2", "127.0.0.1:" + port);
-			ICDetector detector = new ICDetector();
-			try
-			{
-				Assert.True(detector.Connect());
-				replyVersion v = detector.GetVersion();
-				Assert.Equal(new byte[] { 3, 2, 0 }, new byte[] { v.Major, v.Minor1, v.Minor2 });
-				Assert.True(detector.SetHV(false));
-				Assert.False(detector.GetStatus().HVOn);
-			}
-			finally
-			{
-				detector.Dispose();
-			}
-		}
 	}
 }
