@@ -20,9 +20,6 @@ namespace ObteLix.GuiServices
 			public enum KeyType : uint
 			{
 				None = 0,
-				String = 1,
-				Binary = 3,
-				Dword = 4,
 			}
 
 			[DllImport("coredll.dll", CharSet = CharSet.Unicode)]

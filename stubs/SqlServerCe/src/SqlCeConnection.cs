@@ -120,19 +120,15 @@ namespace System.Data.SqlServerCe
 			SqliteConnection.CreateFile(path);
 		}
 
-		/// <summary>Writes a compacted copy to the destination data source (in place when none is given).</summary>
+		/// <summary>Writes a compacted copy to the destination data source.</summary>
 		public void Compact(string destinationConnectionString)
 		{
 			SqlCeConnection conn = new SqlCeConnection(connectionString);
-			SqlCeCommand cmd = new SqlCeCommand("VACUUM", conn);
-			if (!string.IsNullOrEmpty(destinationConnectionString))
-			{
-				string destination = SqlCeConnection.HostPath(destinationConnectionString);
-				if (File.Exists(destination))
-					throw new SqlCeException("The destination database file already exists: " + destination, null);
-				cmd.CommandText = "VACUUM INTO ?";
-				cmd.Parameters.AddWithValue("@Destination", destination);
-			}
+			string destination = SqlCeConnection.HostPath(destinationConnectionString);
+			if (File.Exists(destination))
+				throw new SqlCeException("The destination database file already exists: " + destination, null);
+			SqlCeCommand cmd = new SqlCeCommand("VACUUM INTO ?", conn);
+			cmd.Parameters.AddWithValue("@Destination", destination);
 			conn.Open();
 			try
 			{
