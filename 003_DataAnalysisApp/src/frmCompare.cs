@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using ObteLix.ServiceLayer;
 
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ObteLix.Tests")]
 
 namespace DataAnalysisApp
 {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Calibration;
@@ -171,6 +172,27 @@ namespace ObteLix.Tests
 				Application.Idle -= answer;
 				info.Dispose();
 			}
+		}
+
+		[Fact]
+		public void UnitInfoShowsTheDetectorsFirmwareAndTheCalibrationsSerialAndDate()
+		{
+			// The programs whose file versions it lists, at their device places.
+			foreach (string project in new[] { "003_DataAnalysisApp", "012_ProcedureDefinitionApp", "013_ObteLix", "014_ObteLix" })
+				ShellTests.Place(project, "7600");
+			Environment.SetEnvironmentVariable("COM2", "127.0.0.1:" + new ObteLix.Stubs.DetectorDevice(new[] { "--version", "2.1.3" }).Listen(0));
+			RegistryKey cal = Registry.LocalMachine.CreateSubKey(@"ObteLix\Calibration");
+			cal.SetValue("Serial Number", "SN-7");
+			cal.SetValue("CalDate", "5/6/2024");
+			cal.Close();
+			frmUnitInfo form = new frmUnitInfo();
+			form.Show();
+			string[] captions = ((Label)typeof(frmUnitInfo).GetField("label1", Private).GetValue(form)).Text.Split('\n');
+			string[] values = ((Label)typeof(frmUnitInfo).GetField("label2", Private).GetValue(form)).Text.Split('\n');
+			form.Close();
+			// The two labels pair line by line; the version's minor digits 1 and 3 run together.
+			Assert.Equal(new[] { "Firmware Version: 2.13", "Serial Number: SN-7", "Factory Calibration Date: 5/6/2024" },
+				captions.Zip(values, (c, v) => c.Trim() + ": " + v.Trim()).Skip(8));
 		}
 
 		[Fact]

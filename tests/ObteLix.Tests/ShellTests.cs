@@ -11,14 +11,16 @@ using static ObteLix.Tests.TestDatabase;
 namespace ObteLix.Tests
 {
 	/// <summary>
-	/// Answers the windows that a job opens modally on this thread: every 100 ms the topmost one is
-	/// handed to act, from the window's own queue so that act may open the next (a message box's
-	/// text is Text(box)).
+	/// Answers the windows that a job opens modally on this thread: every 100 ms the topmost one,
+	/// once it has been on top for a tick, is handed to act, from the window's own queue so that act
+	/// may open the next (a message box's text is Text(box)). The tick's wait keeps act off a window
+	/// whose Load lets messages through (DoEvents) and off the one under a dialog that is closing.
 	/// </summary>
 	internal sealed class Answering : IDisposable
 	{
 		readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
 		readonly List<Form> acting = new List<Form>();
+		Form last;
 
 		public Answering(Action<Form> act)
 		{
@@ -29,7 +31,9 @@ namespace ObteLix.Tests
 				foreach (Form f in new ArrayList(Application.OpenForms))
 					if (f.Visible && f.Modal)
 						top = f;
-				if (top != null && !acting.Contains(top))
+				bool settled = top == last;
+				last = top;
+				if (top != null && settled && !acting.Contains(top))
 				{
 					acting.Add(top);
 					top.BeginInvoke((MethodInvoker)delegate { act(top); acting.Remove(top); });
@@ -96,21 +100,28 @@ namespace ObteLix.Tests
 			SetPassword("", false);
 		}
 
-		[Fact]
-		public void AdministratorListStartsDatabaseManager()
+		/// <summary>
+		/// Lays a project's build out at its place under \File Store, as ./start does.
+		/// </summary>
+		internal static void Place(string project, string place)
 		{
-			// DatabaseManager at its device place, as ./start lays it out.
 			string repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
 			if (!Directory.Exists("/File Store"))
 			{
 				Directory.CreateDirectory(repo + "/device/File Store");
 				System.Diagnostics.Process.Start("ln", "-s '" + repo + "/device/File Store' '/File Store'").WaitForExit();
 			}
-			Directory.CreateDirectory("/File Store/Control Panel");
-			foreach (string file in Directory.GetFiles(repo + "/004_DatabaseManager/bin/Debug"))
-				File.Copy(file, "/File Store/Control Panel/" + Path.GetFileName(file), true);
+			Directory.CreateDirectory("/File Store/" + place);
+			foreach (string file in Directory.GetFiles(repo + "/" + project + "/bin/Debug"))
+				File.Copy(file, "/File Store/" + place + "/" + Path.GetFileName(file), true);
+		}
 
-			// The program it starts is found among this process's children, and closed.
+		/// <summary>
+		/// Activates a launcher's list entry: the command line of the program it starts, found among
+		/// this process's children (and closed), or the message it shows instead.
+		/// </summary>
+		static string Started(Form launcher, string list, int entry)
+		{
 			string started = null;
 			string me = System.Diagnostics.Process.GetCurrentProcess().Id.ToString();
 			Thread watch = new Thread(() =>
@@ -120,7 +131,7 @@ namespace ObteLix.Tests
 						try
 						{
 							string cmd = File.ReadAllText(proc + "/cmdline").Replace('\0', ' ');
-							if (cmd.Contains("DatabaseManager.exe") && File.ReadAllText(proc + "/stat").Split(')')[1].Split(' ')[2] == me)
+							if (cmd.Contains("/File Store/") && File.ReadAllText(proc + "/stat").Split(')')[1].Split(' ')[2] == me)
 							{
 								started = cmd;
 								System.Diagnostics.Process.GetProcessById(int.Parse(Path.GetFileName(proc))).Kill();
@@ -129,17 +140,36 @@ namespace ObteLix.Tests
 						catch (Exception) { }
 			});
 			watch.Start();
+			ListView items = Field<ListView>(launcher, list);
+			launcher.GetType().GetField("bypass", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(launcher, false);
+			items.Items[entry].Selected = true;
+			using (new Answering(f => { started = Answering.Text(f); f.Close(); }))
+				launcher.GetType().GetMethod(list + "_ItemActivate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(launcher, new object[] { items, EventArgs.Empty });
+			watch.Join();
+			return started;
+		}
+
+		[Fact]
+		public void AdministratorListStartsDatabaseManager()
+		{
+			Place("004_DatabaseManager", "Control Panel");
 			frmAdministrator admin = new frmAdministrator();
 			admin.Show();
 			Field<TabControl>(admin, "tabControl1").SelectedIndex = 1;
-			ListView list = Field<ListView>(admin, "listView2");
-			admin.GetType().GetField("bypass", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(admin, false);
-			list.Items[2].Selected = true;	// Database
-			using (new Answering(f => { started = Answering.Text(f); f.Close(); }))
-				admin.GetType().GetMethod("listView2_ItemActivate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(admin, new object[] { list, EventArgs.Empty });
-			watch.Join();
+			string started = Started(admin, "listView2", 2);	// Database
 			admin.Close();
 			Assert.Contains("/File Store/Control Panel/DatabaseManager.exe", started);
+		}
+
+		[Fact]
+		public void DailyUserListStartsItsProgram()
+		{
+			Place("014_ObteLix", "7600");
+			frmUser user = new frmUser();
+			user.Show();
+			string started = Started(user, "listView1", 2);	// Quick Measure
+			user.Close();
+			Assert.Contains("/File Store/7600/QuickMeasure.exe", started);
 		}
 	}
 }
