@@ -85,14 +85,14 @@ namespace ObteLix.Tests
 			Directory.CreateDirectory(Path.Combine(root, "File Store"));
 			File.WriteAllText(Path.Combine(root, "File Store", "source.csv"), "");
 			Environment.CurrentDirectory = root;
-			Environment.SetEnvironmentVariable("COM2", "127.0.0.1:" + new ObteLix.Stubs.DetectorDevice(new string[0]).Listen(0));
+			MeasureTests.Device();
 			Manager(CalibrationManager.Instance);
 			frmCalibration form = new frmCalibration();
 			try
 			{
 				typeof(frmCalibration).GetField("calResultFileName", Private).SetValue(form, Path.Combine(root, "7600-1.csv"));
 				typeof(frmCalibration).GetMethod("saveToFile", Private).Invoke(form, null);
-				ListView files = (ListView)typeof(SaveAsDlg).GetField("listView", Private).GetValue(new SaveAsDlg());
+				ListView files = TestDatabase.Field<ListView>(new SaveAsDlg(), "listView");
 				Assert.Equal("source.csv", files.Items[0].Text);
 			}
 			finally
@@ -180,15 +180,15 @@ namespace ObteLix.Tests
 			// The programs whose file versions it lists, at their device places.
 			foreach (string project in new[] { "003_DataAnalysisApp", "012_ProcedureDefinitionApp", "013_ObteLix", "014_ObteLix" })
 				ShellTests.Place(project, "7600");
-			Environment.SetEnvironmentVariable("COM2", "127.0.0.1:" + new ObteLix.Stubs.DetectorDevice(new[] { "--version", "2.1.3" }).Listen(0));
+			MeasureTests.Device("--version", "2.1.3");
 			RegistryKey cal = Registry.LocalMachine.CreateSubKey(@"ObteLix\Calibration");
 			cal.SetValue("Serial Number", "SN-7");
 			cal.SetValue("CalDate", "5/6/2024");
 			cal.Close();
 			frmUnitInfo form = new frmUnitInfo();
 			form.Show();
-			string[] captions = ((Label)typeof(frmUnitInfo).GetField("label1", Private).GetValue(form)).Text.Split('\n');
-			string[] values = ((Label)typeof(frmUnitInfo).GetField("label2", Private).GetValue(form)).Text.Split('\n');
+			string[] captions = TestDatabase.Field<Label>(form, "label1").Text.Split('\n');
+			string[] values = TestDatabase.Field<Label>(form, "label2").Text.Split('\n');
 			form.Close();
 			// The two labels pair line by line; the version's minor digits 1 and 3 run together.
 			Assert.Equal(new[] { "Firmware Version: 2.13", "Serial Number: SN-7", "Factory Calibration Date: 5/6/2024" },

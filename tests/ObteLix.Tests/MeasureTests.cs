@@ -49,7 +49,7 @@ namespace ObteLix.Tests
 			Restore();
 		}
 
-		static void Device(params string[] options)
+		internal static void Device(params string[] options)
 		{
 			Environment.SetEnvironmentVariable("COM2", "127.0.0.1:" + new DetectorDevice(options).Listen(0));
 		}
