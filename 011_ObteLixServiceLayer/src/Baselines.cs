@@ -26,11 +26,11 @@ namespace ObteLix.ServiceLayer
             {
                 // Seek positions the reader but does not load a row; the Read below must follow it
                 // before any column is read.
-                dr.Seek(DbSeekOptions.FirstEqual, seekargs);
+                bool found = dr.Seek(DbSeekOptions.FirstEqual, seekargs);
 
-                // No match leaves Read false, so row stays null and the caller gets null rather
+                // No match leaves found false, so row stays null and the caller gets null rather
                 // than an exception.
-                if (!dr.IsClosed && dr.Read())
+                if (found && !dr.IsClosed && dr.Read())
                 {
                     row = new BaselinesRow();
                     ObjectFromDataReader(row, dr);
@@ -55,23 +55,28 @@ namespace ObteLix.ServiceLayer
         {
             BaselinesDataTable a = new BaselinesDataTable();
             AdminManager.Instance.sqlConnection1.Open();
-            SqlCeCommand selectCmd = new SqlCeCommand("Baselines", AdminManager.Instance.sqlConnection1);
-            selectCmd.CommandType = CommandType.TableDirect;
-            // Without try/finally, any read failure leaves the shared connection open.
-            SqlCeDataReader dr = selectCmd.ExecuteReader();
-
-            if (!dr.IsClosed)
+            try
             {
-                while (dr.Read())
+                SqlCeCommand selectCmd = new SqlCeCommand("Baselines", AdminManager.Instance.sqlConnection1);
+                selectCmd.CommandType = CommandType.TableDirect;
+                SqlCeDataReader dr = selectCmd.ExecuteReader();
+
+                if (!dr.IsClosed)
                 {
-                    BaselinesRow row = new BaselinesRow();
-                    ObjectFromDataReader(row, dr);
-                    a.AddBaselinesRow(row);
+                    while (dr.Read())
+                    {
+                        BaselinesRow row = new BaselinesRow();
+                        ObjectFromDataReader(row, dr);
+                        a.AddBaselinesRow(row);
+                    }
                 }
+                if (!dr.IsClosed)
+                    dr.Close();
             }
-            if (!dr.IsClosed)
-                dr.Close();
-            AdminManager.Instance.sqlConnection1.Close();
+            finally
+            {
+                AdminManager.Instance.sqlConnection1.Close();
+            }
             return a;
         }
 

@@ -36,9 +36,10 @@ namespace ObteLix.ServiceLayer
             }
             catch (System.Exception)
             {
+                // As in Delete, a connection that cannot be opened reaches the caller, and the row
+                // stays marked changed.
+                throw;
             }
-            // Save gives up quietly when the shared connection cannot be opened, and the row stays
-            // marked changed.
             if (AdminManager.Instance.sqlConnection1.State != System.Data.ConnectionState.Open)
             {
                 return;
@@ -77,6 +78,9 @@ namespace ObteLix.ServiceLayer
                 }
                 catch (SqlCeException)
                 {
+                    // Neither statement wrote the row: the error reaches the caller.
+                    AdminManager.Instance.sqlConnection1.Close();
+                    throw;
                 }
             }
 

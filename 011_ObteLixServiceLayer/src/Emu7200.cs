@@ -152,8 +152,8 @@ namespace ObteLix.ServiceLayer
             bool wasOpen = port.IsOpen;
 
             // When the port was closed on entry it is opened here and closed again afterwards, so
-            // a single call sends one complete record.
-            if (!wasOpen) { StartStoredTransfer(); }
+            // a single call sends one complete record; if it cannot be opened nothing is sent.
+            if (!wasOpen && !StartStoredTransfer()) { return; }
 
             // Send sees the port already open, so it neither reopens nor closes it, and the
             // terminator bytes below still go out on the same open port.

@@ -21,32 +21,34 @@ namespace ObteLix.ServiceLayer
         public static ExposureDefsRow  FindByID(System.Guid ExposureDefID)
         {
             AdminManager.Instance.sqlConnection1.Open();
-            
-            SqlCeCommand cmd = new SqlCeCommand("ExposureDefs", AdminManager.Instance.sqlConnection1);
-            cmd.CommandType = CommandType.TableDirect;
-            // The PK_ExposureDefs index is required for Seek on a TableDirect command; Seek then
-            // positions the reader on the first matching key.
-            cmd.IndexName = "PK_ExposureDefs";
-
-            object[] parameters = new object[] { ExposureDefID };
-            SqlCeDataReader dr = cmd.ExecuteReader();
-
-            dr.Seek(DbSeekOptions.FirstEqual, parameters);
-
             ExposureDefsRow row = null;
-            // Read after a Seek returns the sought row when one exists, and otherwise no row, in
-            // which case null is returned.
-            if (!dr.IsClosed && dr.Read())
+            try
             {
-                
-                row = new ExposureDefsRow();
-                ObjectFromDataReader(row, dr);
+                SqlCeCommand cmd = new SqlCeCommand("ExposureDefs", AdminManager.Instance.sqlConnection1);
+                cmd.CommandType = CommandType.TableDirect;
+                // The PK_ExposureDefs index is required for Seek on a TableDirect command; Seek then
+                // positions the reader on the first matching key.
+                cmd.IndexName = "PK_ExposureDefs";
+
+                object[] parameters = new object[] { ExposureDefID };
+                SqlCeDataReader dr = cmd.ExecuteReader();
+
+                bool found = dr.Seek(DbSeekOptions.FirstEqual, parameters);
+
+                // The row is read only when the Seek found the ID; otherwise null is returned.
+                if (found && !dr.IsClosed && dr.Read())
+                {
+                    
+                    row = new ExposureDefsRow();
+                    ObjectFromDataReader(row, dr);
+                }
+
+                if (!dr.IsClosed) { dr.Close(); }
             }
-
-            if (!dr.IsClosed) { dr.Close(); }
-
-
-            AdminManager.Instance.sqlConnection1.Close();
+            finally
+            {
+                AdminManager.Instance.sqlConnection1.Close();
+            }
             return row ;
             
         }
@@ -62,25 +64,29 @@ namespace ObteLix.ServiceLayer
             ExposureDefsDataTable table = new ExposureDefsDataTable();
 
             AdminManager.Instance.sqlConnection1.Open();
-            SqlCeCommand cmd = new SqlCeCommand("ExposureDefs", AdminManager.Instance.sqlConnection1);
-            cmd.CommandType = CommandType.TableDirect;
-            SqlCeDataReader dr = cmd.ExecuteReader();
-
-            if (!dr.IsClosed)
+            try
             {
+                SqlCeCommand cmd = new SqlCeCommand("ExposureDefs", AdminManager.Instance.sqlConnection1);
+                cmd.CommandType = CommandType.TableDirect;
+                SqlCeDataReader dr = cmd.ExecuteReader();
 
-                while (dr.Read()) 
+                if (!dr.IsClosed)
                 {
-                    ExposureDefsRow row = new ExposureDefsRow();
-                    ObjectFromDataReader(row, dr);
-                    table.AddExposureDefsRow(row); 
+
+                    while (dr.Read()) 
+                    {
+                        ExposureDefsRow row = new ExposureDefsRow();
+                        ObjectFromDataReader(row, dr);
+                        table.AddExposureDefsRow(row); 
+                    }
                 }
+
+                if (!dr.IsClosed) { dr.Close(); }
             }
-
-            if (!dr.IsClosed) { dr.Close(); }
-
-
-            AdminManager.Instance.sqlConnection1.Close();
+            finally
+            {
+                AdminManager.Instance.sqlConnection1.Close();
+            }
             return table;
         }
 

@@ -238,9 +238,7 @@ namespace ObteLix.ServiceLayer
 		{
 			get
 			{
-				// The getter reads only the low 16 bits of the stored tick count, so a setter
-				// value above 65535 ticks reads back wrapped, not as the seconds that were set.
-				return DetectorBase.TicksToSecs((long) (ushort) m_FrameRate);
+				return DetectorBase.TicksToSecs((long) m_FrameRate);
 			}
 			set
 			{
@@ -378,11 +376,11 @@ namespace ObteLix.ServiceLayer
             {
                 return m_BaselineID;
             }
-            // Unlike the other two ID setters, this leaves a cached BaselinesRow in place, so
-            // BaselinesRow can still return the row for the previous ID.
+            // Clearing the cached row makes the next BaselinesRow read look up the new ID.
             set
             {
                 m_BaselineID = value;
+                m_BaselinesRow = null;
                 m_bChanged = true;
             }
         }

@@ -15,28 +15,30 @@ namespace ObteLix.ServiceLayer
         public static ExposuresRow FindByID(System.Guid ExposureID) 
         {
             AdminManager.Instance.sqlConnection1.Open();
-
-            SqlCeCommand cmd = new SqlCeCommand("Exposures", AdminManager.Instance.sqlConnection1);
-            cmd.CommandType = CommandType.TableDirect;
-            cmd.IndexName = "PK_Exposures";
-            object[] parameters = new object[] { ExposureID };
-            SqlCeDataReader dr = cmd.ExecuteReader();
-            // The seek uses PK_Exposures; IndexName must name an index on the ID column or the
-            // seek fails.
-            dr.Seek(DbSeekOptions.FirstEqual, parameters);
-
             ExposuresRow row = null;
-
-            if (!dr.IsClosed && dr.Read()) 
+            try
             {
-                row = new ExposuresRow();
-                ObjectFromDataReader(row, dr);
+                SqlCeCommand cmd = new SqlCeCommand("Exposures", AdminManager.Instance.sqlConnection1);
+                cmd.CommandType = CommandType.TableDirect;
+                cmd.IndexName = "PK_Exposures";
+                object[] parameters = new object[] { ExposureID };
+                SqlCeDataReader dr = cmd.ExecuteReader();
+                // The seek uses PK_Exposures; IndexName must name an index on the ID column or the
+                // seek fails.
+                bool found = dr.Seek(DbSeekOptions.FirstEqual, parameters);
+
+                if (found && !dr.IsClosed && dr.Read()) 
+                {
+                    row = new ExposuresRow();
+                    ObjectFromDataReader(row, dr);
+                }
+
+                if (!dr.IsClosed) { dr.Close(); }
             }
-
-            if (!dr.IsClosed) { dr.Close(); }
-
-
-            AdminManager.Instance.sqlConnection1.Close();
+            finally
+            {
+                AdminManager.Instance.sqlConnection1.Close();
+            }
             return row;
         }
 
@@ -51,25 +53,29 @@ namespace ObteLix.ServiceLayer
             ExposuresDataTable table = new ExposuresDataTable();
 
             AdminManager.Instance.sqlConnection1.Open();
-            SqlCeCommand cmd = new SqlCeCommand("Exposures", AdminManager.Instance.sqlConnection1);
-            cmd.CommandType = CommandType.TableDirect;
-            SqlCeDataReader dr = cmd.ExecuteReader();
-
-            if (!dr.IsClosed)
+            try
             {
+                SqlCeCommand cmd = new SqlCeCommand("Exposures", AdminManager.Instance.sqlConnection1);
+                cmd.CommandType = CommandType.TableDirect;
+                SqlCeDataReader dr = cmd.ExecuteReader();
 
-                while (dr.Read()) 
+                if (!dr.IsClosed)
                 {
-                    ExposuresRow row = new ExposuresRow();
-                    ObjectFromDataReader(row, dr);
-                    table.AddExposuresRow(row); 
+
+                    while (dr.Read()) 
+                    {
+                        ExposuresRow row = new ExposuresRow();
+                        ObjectFromDataReader(row, dr);
+                        table.AddExposuresRow(row); 
+                    }
                 }
+
+                if (!dr.IsClosed) { dr.Close(); }
             }
-
-            if (!dr.IsClosed) { dr.Close(); }
-
-            
-            AdminManager.Instance.sqlConnection1.Close();
+            finally
+            {
+                AdminManager.Instance.sqlConnection1.Close();
+            }
             return table;
         }
 
@@ -83,33 +89,37 @@ namespace ObteLix.ServiceLayer
             ExposuresDataTable table = new ExposuresDataTable();
 
             AdminManager.Instance.sqlConnection1.Open();
-            SqlCeCommand cmd = new SqlCeCommand("Exposures", AdminManager.Instance.sqlConnection1);
-            cmd.CommandType = CommandType.TableDirect;
-            // Range matching on the foreign-key index returns only exposures of this definition.
-            cmd.IndexName = "FK_Exposures_ExposureDefs";
-            object[] parameters = new object[] { ExposureDefID };
-            cmd.SetRange(DbRangeOptions.Match, parameters, null);
-            
-            
-            ExposuresRow row = null;
-            
-            SqlCeDataReader dr = cmd.ExecuteReader();
-            
-            if (!dr.IsClosed)
+            try
             {
-                while (dr.Read())
+                SqlCeCommand cmd = new SqlCeCommand("Exposures", AdminManager.Instance.sqlConnection1);
+                cmd.CommandType = CommandType.TableDirect;
+                // Range matching on the foreign-key index returns only exposures of this definition.
+                cmd.IndexName = "FK_Exposures_ExposureDefs";
+                object[] parameters = new object[] { ExposureDefID };
+                cmd.SetRange(DbRangeOptions.Match, parameters, null);
+            
+            
+                ExposuresRow row = null;
+            
+                SqlCeDataReader dr = cmd.ExecuteReader();
+            
+                if (!dr.IsClosed)
                 {
-                    row = new ExposuresRow();
-                    ObjectFromDataReader(row, dr);
-                    table.AddExposuresRow(row);
+                    while (dr.Read())
+                    {
+                        row = new ExposuresRow();
+                        ObjectFromDataReader(row, dr);
+                        table.AddExposuresRow(row);
+                    }
+
                 }
 
+                if (!dr.IsClosed) { dr.Close(); }
             }
-
-            if (!dr.IsClosed) { dr.Close(); }
-
-
-            AdminManager.Instance.sqlConnection1.Close();
+            finally
+            {
+                AdminManager.Instance.sqlConnection1.Close();
+            }
             return table;
 
         }
@@ -127,34 +137,38 @@ namespace ObteLix.ServiceLayer
             ExposuresDataTable table = new ExposuresDataTable();
 
             AdminManager.Instance.sqlConnection1.Open();
-            SqlCeCommand cmd = new SqlCeCommand("Exposures", AdminManager.Instance.sqlConnection1);
-            cmd.CommandType = CommandType.TableDirect;
-            // This index exists only after the version 1 upgrade has created it.
-            cmd.IndexName = "idx_ExposureDefs_DateStamp";
-            object[] start, end;
-            start = new object[] { ExposureDefID, Day.Date };
-            // The end key is the last second of the day, and InclusiveEnd keeps it. For example,
-            // Day 2:30 PM gives a range from 00:00:00 to 23:59:59 of that date, so sub-second
-            // times after 23:59:59 are excluded.
-            end = new object[] { ExposureDefID, Day.Date.AddDays(1).AddSeconds(-1)};
-            cmd.SetRange(DbRangeOptions.InclusiveEnd, start, end);
-            SqlCeDataReader dr = cmd.ExecuteReader();
-
-            if (!dr.IsClosed)
+            try
             {
-                while( dr.Read() )
+                SqlCeCommand cmd = new SqlCeCommand("Exposures", AdminManager.Instance.sqlConnection1);
+                cmd.CommandType = CommandType.TableDirect;
+                // This index exists only after the version 1 upgrade has created it.
+                cmd.IndexName = "idx_ExposureDefs_DateStamp";
+                object[] start, end;
+                start = new object[] { ExposureDefID, Day.Date };
+                // The end key is the last second of the day, and InclusiveEnd keeps it. For example,
+                // Day 2:30 PM gives a range from 00:00:00 to 23:59:59 of that date, so sub-second
+                // times after 23:59:59 are excluded.
+                end = new object[] { ExposureDefID, Day.Date.AddDays(1).AddSeconds(-1)};
+                cmd.SetRange(DbRangeOptions.InclusiveEnd, start, end);
+                SqlCeDataReader dr = cmd.ExecuteReader();
+
+                if (!dr.IsClosed)
                 {
-                    ExposuresRow row = new ExposuresRow();
-                    ObjectFromDataReader(row, dr);
-                    table.AddExposuresRow(row);
+                    while( dr.Read() )
+                    {
+                        ExposuresRow row = new ExposuresRow();
+                        ObjectFromDataReader(row, dr);
+                        table.AddExposuresRow(row);
+                    }
+
                 }
 
+                if (!dr.IsClosed) { dr.Close(); }
             }
-
-            if (!dr.IsClosed) { dr.Close(); }
-
-            
-            AdminManager.Instance.sqlConnection1.Close();
+            finally
+            {
+                AdminManager.Instance.sqlConnection1.Close();
+            }
             return table;
 
         }
@@ -168,20 +182,25 @@ namespace ObteLix.ServiceLayer
         {
             int count = 0;
             AdminManager.Instance.sqlConnection1.Open();            
-            // The parameterized query avoids a full table read.
-            SqlCeCommand cmd = new SqlCeCommand("SELECT COUNT(ID) FROM Exposures WHERE ExpDefID=@ExpDefID;", AdminManager.Instance.sqlConnection1);
-            cmd.Parameters.Add("@ExpDefID", SqlDbType.UniqueIdentifier).Value = ExposureDefID;
-            SqlCeDataReader dr = cmd.ExecuteReader();
-            
-            if( !dr.IsClosed && dr.Read() )
+            try
             {
-                // COUNT on this provider is read as Int32; a type mismatch here would throw.
-                count = dr.GetInt32(0);
+                // The parameterized query avoids a full table read.
+                SqlCeCommand cmd = new SqlCeCommand("SELECT COUNT(ID) FROM Exposures WHERE ExpDefID=@ExpDefID;", AdminManager.Instance.sqlConnection1);
+                cmd.Parameters.Add("@ExpDefID", SqlDbType.UniqueIdentifier).Value = ExposureDefID;
+                SqlCeDataReader dr = cmd.ExecuteReader();
+            
+                if( !dr.IsClosed && dr.Read() )
+                {
+                    // COUNT on this provider is read as Int32; a type mismatch here would throw.
+                    count = dr.GetInt32(0);
+                }
+
+                if (!dr.IsClosed) { dr.Close(); }
             }
-
-            if (!dr.IsClosed) { dr.Close(); }
-
-            AdminManager.Instance.sqlConnection1.Close();
+            finally
+            {
+                AdminManager.Instance.sqlConnection1.Close();
+            }
 
             return count;  
         }
@@ -202,31 +221,31 @@ namespace ObteLix.ServiceLayer
             row.ID = dr.GetGuid(0);
             row.ExpDefID = dr.GetGuid(1);            
             row.DateStamp = dr.GetDateTime(2);   
-            row.Temperature = dr.GetFloat(3);
-            row.Pressure = dr.GetFloat(4);
-            row.Chamber1 = dr.GetFloat(5);
-            row.Chamber2 = dr.GetFloat(6);
-            row.Chamber3 = dr.GetFloat(7);
-            row.Chamber4 = dr.GetFloat(8);
-            row.Chamber5 = dr.GetFloat(9);
-            row.Chamber6 = dr.GetFloat(10);
-            row.Chamber7 = dr.GetFloat(11);
-            row.Chamber8 = dr.GetFloat(12);
-            row.Chamber9 = dr.GetFloat(13);
-            row.Chamber10 = dr.GetFloat(14);
-            row.CaxHigh = dr.GetFloat(15);
-            row.CaxLow = dr.GetFloat(16);
-            row.SymmPct = dr.GetFloat(17);
-            row.FlatPct = dr.GetFloat(18);
+            row.Temperature = dr.GetDouble(3);
+            row.Pressure = dr.GetDouble(4);
+            row.Chamber1 = dr.GetDouble(5);
+            row.Chamber2 = dr.GetDouble(6);
+            row.Chamber3 = dr.GetDouble(7);
+            row.Chamber4 = dr.GetDouble(8);
+            row.Chamber5 = dr.GetDouble(9);
+            row.Chamber6 = dr.GetDouble(10);
+            row.Chamber7 = dr.GetDouble(11);
+            row.Chamber8 = dr.GetDouble(12);
+            row.Chamber9 = dr.GetDouble(13);
+            row.Chamber10 = dr.GetDouble(14);
+            row.CaxHigh = dr.GetDouble(15);
+            row.CaxLow = dr.GetDouble(16);
+            row.SymmPct = dr.GetDouble(17);
+            row.FlatPct = dr.GetDouble(18);
             row.CaxPass = dr.GetBoolean(19);
             row.SymmXPass = dr.GetBoolean(20);
             row.SymmYPass = dr.GetBoolean(21);
             row.FlatXPass = dr.GetBoolean(22);
             row.FlatYPass = dr.GetBoolean(23);
-            row.SymmetryX = dr.GetFloat(24);
-            row.SymmetryY = dr.GetFloat(25);
-            row.FlatnessX = dr.GetFloat(26);
-            row.FlatnessY = dr.GetFloat(27);
+            row.SymmetryX = dr.GetDouble(24);
+            row.SymmetryY = dr.GetDouble(25);
+            row.FlatnessX = dr.GetDouble(26);
+            row.FlatnessY = dr.GetDouble(27);
             row.BaselineID = dr.GetGuid(28);
 
             // The flag is cleared after all setters have run, so a freshly loaded row is not saved

@@ -197,7 +197,7 @@ namespace ObteLix.ServiceLayer
 		/// </summary>
 		public ushort cGyToCounts(double cGy)
 		{
-			return (ushort)(cGy*CalA[7]*CalA[7] + cGy*CalB[7]+CalC[7] + Offset[7]);
+			return (ushort)(cGy*cGy*CalA[7] + cGy*CalB[7]+CalC[7] + Offset[7]);
 		}
 
 		/// <summary>

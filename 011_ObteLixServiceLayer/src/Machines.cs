@@ -20,25 +20,29 @@ namespace ObteLix.ServiceLayer
         public static MachinesRow FindByID(System.Guid MachineID) 
         {
             AdminManager.Instance.sqlConnection1.Open();
-
-            // SELECT * relies on ID, Name and CalculationMethod being the first three columns.
-            SqlCeCommand cmd = new SqlCeCommand("SELECT * FROM Machines WHERE ID=@ID;", AdminManager.Instance.sqlConnection1);
-            cmd.Parameters.Add("@ID", SqlDbType.UniqueIdentifier).Value = MachineID;
-
-            SqlCeDataReader dr = cmd.ExecuteReader();
             MachinesRow row = null;
-            if( !dr.IsClosed && dr.Read() )
+            try
             {
-                row = new MachinesRow();
-                row.ID = dr.GetGuid(0);
-                row.Name = dr.GetString(1);
-                row.CalculationMethod = (CalculationMethods)dr.GetInt32(2);
-                row.m_bChanged = false;
-            } 
+                // SELECT * relies on ID, Name and CalculationMethod being the first three columns.
+                SqlCeCommand cmd = new SqlCeCommand("SELECT * FROM Machines WHERE ID=@ID;", AdminManager.Instance.sqlConnection1);
+                cmd.Parameters.Add("@ID", SqlDbType.UniqueIdentifier).Value = MachineID;
+
+                SqlCeDataReader dr = cmd.ExecuteReader();
+                if( !dr.IsClosed && dr.Read() )
+                {
+                    row = new MachinesRow();
+                    row.ID = dr.GetGuid(0);
+                    row.Name = dr.GetString(1);
+                    row.CalculationMethod = (CalculationMethods)dr.GetInt32(2);
+                    row.m_bChanged = false;
+                } 
             
-            if( !dr.IsClosed) { dr.Close(); }
-            
-            AdminManager.Instance.sqlConnection1.Close(); 
+                if( !dr.IsClosed) { dr.Close(); }
+            }
+            finally
+            {
+                AdminManager.Instance.sqlConnection1.Close();
+            }
             return row;
         }
 
@@ -57,28 +61,33 @@ namespace ObteLix.ServiceLayer
             DateTime start = System.DateTime.Now;
 
             AdminManager.Instance.sqlConnection1.Open();
-            SqlCeCommand cmd = new SqlCeCommand("Machines", AdminManager.Instance.sqlConnection1);
-            cmd.CommandType = CommandType.TableDirect;            
-            SqlCeDataReader dr = cmd.ExecuteReader();
-
-            if (!dr.IsClosed)
+            try
             {
-                while (dr.Read())
-                {
-                    MachinesRow row = new MachinesRow();
-                    row.ID = dr.GetGuid(0);
-                    row.Name = dr.GetString(1);
-                    row.CalculationMethod = (CalculationMethods)dr.GetInt32(2);
-                    table.AddMachinesRow(row);
-                    // The flag is cleared after the row is added, in case adding or the setters
-                    // mark the row as changed.
-                    row.m_bChanged = false;
+                SqlCeCommand cmd = new SqlCeCommand("Machines", AdminManager.Instance.sqlConnection1);
+                cmd.CommandType = CommandType.TableDirect;            
+                SqlCeDataReader dr = cmd.ExecuteReader();
 
+                if (!dr.IsClosed)
+                {
+                    while (dr.Read())
+                    {
+                        MachinesRow row = new MachinesRow();
+                        row.ID = dr.GetGuid(0);
+                        row.Name = dr.GetString(1);
+                        row.CalculationMethod = (CalculationMethods)dr.GetInt32(2);
+                        table.AddMachinesRow(row);
+                        // The flag is cleared after the row is added, in case adding or the setters
+                        // mark the row as changed.
+                        row.m_bChanged = false;
+
+                    }
                 }
+                if (!dr.IsClosed) { dr.Close(); }
             }
-            if (!dr.IsClosed) { dr.Close(); }
-                        
-            AdminManager.Instance.sqlConnection1.Close();
+            finally
+            {
+                AdminManager.Instance.sqlConnection1.Close();
+            }
             return table;
         }
        

@@ -9,27 +9,29 @@ namespace ObteLix.ServiceLayer
         public static PassFailCriteriaRow FindByID(Guid PassFailCriteriaID)
         {
             AdminManager.Instance.sqlConnection1.Open();
-            
-            // A parameterised query rather than a TableDirect seek, so no index name is needed
-            // here.
-            SqlCeCommand sqlcom = new SqlCeCommand("SELECT * FROM PassFailCriteria WHERE ID=@ID;", AdminManager.Instance.sqlConnection1);
-            sqlcom.Parameters.AddWithValue("@ID", PassFailCriteriaID);
-
-            SqlCeDataReader dr = sqlcom.ExecuteReader();
             PassFailCriteriaRow row = null;
-
-            // Only the first matching row is read; any further rows with the same ID are ignored.
-            if (!dr.IsClosed && dr.Read())
+            try
             {
-                row = new PassFailCriteriaRow();
+                // A parameterised query rather than a TableDirect seek, so no index name is needed
+                // here.
+                SqlCeCommand sqlcom = new SqlCeCommand("SELECT * FROM PassFailCriteria WHERE ID=@ID;", AdminManager.Instance.sqlConnection1);
+                sqlcom.Parameters.AddWithValue("@ID", PassFailCriteriaID);
+
+                SqlCeDataReader dr = sqlcom.ExecuteReader();
+                // Only the first matching row is read; any further rows with the same ID are ignored.
+                if (!dr.IsClosed && dr.Read())
+                {
+                    row = new PassFailCriteriaRow();
                 
-                ObjectFromDataReader(row, dr);
+                    ObjectFromDataReader(row, dr);
+                }
+                if (!dr.IsClosed)
+                    dr.Close();
             }
-            if (!dr.IsClosed)
-                dr.Close();
-            // Without try/finally, a reader error skips this Close and the shared connection stays
-            // open.
-            AdminManager.Instance.sqlConnection1.Close();
+            finally
+            {
+                AdminManager.Instance.sqlConnection1.Close();
+            }
             return row;
         }
 
@@ -37,22 +39,28 @@ namespace ObteLix.ServiceLayer
         {
             PassFailCriteriaDataTable a = new PassFailCriteriaDataTable();
             AdminManager.Instance.sqlConnection1.Open();
-            SqlCeCommand selectCmd = new SqlCeCommand("PassFailCriteria", AdminManager.Instance.sqlConnection1);
-            selectCmd.CommandType = CommandType.TableDirect;
-            SqlCeDataReader dr = selectCmd.ExecuteReader();
-
-            if (!dr.IsClosed)
+            try
             {
-                while (dr.Read())
+                SqlCeCommand selectCmd = new SqlCeCommand("PassFailCriteria", AdminManager.Instance.sqlConnection1);
+                selectCmd.CommandType = CommandType.TableDirect;
+                SqlCeDataReader dr = selectCmd.ExecuteReader();
+
+                if (!dr.IsClosed)
                 {
-                    PassFailCriteriaRow row = new PassFailCriteriaRow();
-                    ObjectFromDataReader(row, dr);
-                    a.AddPassFailCriteriaRow(row);
+                    while (dr.Read())
+                    {
+                        PassFailCriteriaRow row = new PassFailCriteriaRow();
+                        ObjectFromDataReader(row, dr);
+                        a.AddPassFailCriteriaRow(row);
+                    }
                 }
+                if (!dr.IsClosed)
+                    dr.Close();
             }
-            if (!dr.IsClosed)
-                dr.Close();
-            AdminManager.Instance.sqlConnection1.Close();
+            finally
+            {
+                AdminManager.Instance.sqlConnection1.Close();
+            }
             return a;
         }
 
@@ -65,10 +73,10 @@ namespace ObteLix.ServiceLayer
             
             row.ID = dr.GetGuid(0);
             row.Name = dr.GetString(1);
-            row.CaxHigh = dr.GetFloat(2);
-            row.CaxLow = dr.GetFloat(3);
-            row.SymmPct = dr.GetFloat(4);
-            row.FlatPct = dr.GetFloat(5);
+            row.CaxHigh = dr.GetDouble(2);
+            row.CaxLow = dr.GetDouble(3);
+            row.SymmPct = dr.GetDouble(4);
+            row.FlatPct = dr.GetDouble(5);
                         
             row.m_bChanged = false;
         }

@@ -14,29 +14,33 @@ namespace ObteLix.ServiceLayer
                 return null;
 
             AdminManager.Instance.sqlConnection1.Open();
-            SqlCeCommand sqlcomseek = new SqlCeCommand("ScaleFactors", AdminManager.Instance.sqlConnection1);
-            sqlcomseek.CommandType = CommandType.TableDirect;
-            // PK_ScaleFactors must exist on the table for Seek; its key is the ID passed in
-            // seekargs.
-            sqlcomseek.IndexName = "PK_ScaleFactors";
-            Object[] seekargs = new Object[1];
-            seekargs[0] = ScaleFactorID;
-
-            SqlCeDataReader dr = sqlcomseek.ExecuteReader();
-            // Unlike Baselines.FindByID, nothing here catches a seek failure, so an exception
-            // leaves the shared connection open.
-            dr.Seek(DbSeekOptions.FirstEqual, seekargs);
-
             ScaleFactorsRow row = null;
-            if (!dr.IsClosed && dr.Read())
+            try
             {
-                row = new ScaleFactorsRow();
-                ObjectFromDataReader(row, dr);
-            }
+                SqlCeCommand sqlcomseek = new SqlCeCommand("ScaleFactors", AdminManager.Instance.sqlConnection1);
+                sqlcomseek.CommandType = CommandType.TableDirect;
+                // PK_ScaleFactors must exist on the table for Seek; its key is the ID passed in
+                // seekargs.
+                sqlcomseek.IndexName = "PK_ScaleFactors";
+                Object[] seekargs = new Object[1];
+                seekargs[0] = ScaleFactorID;
 
-            if (!dr.IsClosed)
-                dr.Close();
-            AdminManager.Instance.sqlConnection1.Close();
+                SqlCeDataReader dr = sqlcomseek.ExecuteReader();
+                bool found = dr.Seek(DbSeekOptions.FirstEqual, seekargs);
+
+                if (found && !dr.IsClosed && dr.Read())
+                {
+                    row = new ScaleFactorsRow();
+                    ObjectFromDataReader(row, dr);
+                }
+
+                if (!dr.IsClosed)
+                    dr.Close();
+            }
+            finally
+            {
+                AdminManager.Instance.sqlConnection1.Close();
+            }
 
 
             return row;
@@ -65,12 +69,14 @@ namespace ObteLix.ServiceLayer
                 }
                 if (!dr.IsClosed)
                     dr.Close();
-                AdminManager.Instance.sqlConnection1.Close();
             }
             catch (Exception ex)
             {
-                // If this runs, the connection may still be open because Close was skipped.
                 MessageBox.Show("ScaleFactors.GetAll error: " + ex.Message);
+            }
+            finally
+            {
+                AdminManager.Instance.sqlConnection1.Close();
             }
             return a;
         }
@@ -85,17 +91,17 @@ namespace ObteLix.ServiceLayer
             
             row.ID = dr.GetGuid(0);
             row.Name = dr.GetString(1);
-            row.CalFactor = dr.GetFloat(2);
-            row.Chamber1 = dr.GetFloat(3);
-            row.Chamber2 = dr.GetFloat(4);
-            row.Chamber3 = dr.GetFloat(5);
-            row.Chamber4 = dr.GetFloat(6);
-            row.Chamber5 = dr.GetFloat(7);
-            row.Chamber6 = dr.GetFloat(8);
-            row.Chamber7 = dr.GetFloat(9);
-            row.Chamber8 = dr.GetFloat(10);
-            row.Chamber9 = dr.GetFloat(11);
-            row.Chamber10 = dr.GetFloat(12);
+            row.CalFactor = dr.GetDouble(2);
+            row.Chamber1 = dr.GetDouble(3);
+            row.Chamber2 = dr.GetDouble(4);
+            row.Chamber3 = dr.GetDouble(5);
+            row.Chamber4 = dr.GetDouble(6);
+            row.Chamber5 = dr.GetDouble(7);
+            row.Chamber6 = dr.GetDouble(8);
+            row.Chamber7 = dr.GetDouble(9);
+            row.Chamber8 = dr.GetDouble(10);
+            row.Chamber9 = dr.GetDouble(11);
+            row.Chamber10 = dr.GetDouble(12);
             
 
             // Reset after loading so the row starts unchanged.

@@ -120,8 +120,8 @@ namespace ObteLix.ServiceLayer
         }
 
         /// <summary>
-        /// Removing a row leaves fewer than seven entries, after which day indexing no longer lines
-        /// up.
+        /// The row leaves the database, and its slot stays as a placeholder with Position -1, so
+        /// all seven days keep their places.
         /// </summary>
         public void Delete(Guid ID)
         {
@@ -130,7 +130,7 @@ namespace ObteLix.ServiceLayer
                 if ( row.ID == ID )
                 {
                     row.Delete();
-                    List.Remove(row);
+                    row.m_Position = -1;
                     break;
                 }
             }

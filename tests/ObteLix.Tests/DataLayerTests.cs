@@ -92,6 +92,53 @@ namespace ObteLix.Tests
 			Assert.Equal(2, Exposures.Get(def.ID, DateTime.Now).Count);
 			Assert.Equal(0, Exposures.Get(def.ID, DateTime.Now.AddDays(-1)).Count);
 			Assert.Equal(0, Exposures.Get(def.ID, DateTime.Now.AddDays(1)).Count);
+
+			// A database not yet upgraded lacks the date index: that read fails, and later reads still work.
+			Sql("DROP INDEX idx_ExposureDefs_DateStamp");
+			try
+			{
+				Assert.ThrowsAny<Exception>(() => Exposures.Get(def.ID, DateTime.Now));
+				Assert.Equal(2, Exposures.Get(def.ID).Count);
+			}
+			finally
+			{
+				Sql("CREATE INDEX idx_ExposureDefs_DateStamp ON Exposures (ExpDefID, DateStamp)");
+			}
+		}
+
+		static void Sql(string text)
+		{
+			AdminManager.Instance.sqlConnection1.Open();
+			new System.Data.SqlServerCe.SqlCeCommand(text, AdminManager.Instance.sqlConnection1).ExecuteNonQuery();
+			AdminManager.Instance.sqlConnection1.Close();
+		}
+
+		[Fact]
+		public void StoredValuesComeBackAsTheyWereWritten()
+		{
+			Use();
+			// Limits, factors and doses are kept in 8-byte float columns; 200 s frames are 80000 ticks.
+			PassFailCriteriaRow criteria = new PassFailCriteriaRow();
+			criteria.Name = "Test";
+			criteria.CaxHigh = 1.1;
+			criteria.Save();
+			ExposureDefsRow def = Definition(Machine("Linac S", CalculationMethods.IEC), "6MV");
+			def.ScaleFactorID = ScaleFactor(1.1, 0.9).ID;
+			def.PassFailCriteriaID = criteria.ID;
+			def.FrameRate = 200;
+			def.Save();
+			ExposureDefsRow stored = ExposureDefs.FindByID(def.ID);
+			Assert.Equal(200, stored.FrameRate);
+			Assert.Equal(new[] { 1.1, 1.1, 0.9, 101.1 }, new[] { stored.PassFailCriteriaRow.CaxHigh,
+				stored.ScaleFactorsRow.CalFactor, stored.ScaleFactorsRow.Chamber8, Exposures.FindByID(Store(def, 101.1).ID).Chamber8 });
+
+			// A new BaselineID brings its own baseline.
+			BaselinesRow baseline = new BaselinesRow();
+			baseline.Chamber8 = 90;
+			baseline.Save();
+			Assert.NotEqual(baseline.ID, stored.BaselinesRow.ID);
+			stored.BaselineID = baseline.ID;
+			Assert.Equal(baseline.ID, stored.BaselinesRow.ID);
 		}
 
 		[Fact]
@@ -101,6 +148,11 @@ namespace ObteLix.Tests
 			MachinesRow machine = Machine("Linac X", CalculationMethods.IEC);
 			ExposureDefsRow def = Definition(machine, "6MV");
 			def.Schedule[DayOfWeek.Monday].Position = 0;
+			// Deleting an entry empties its day and keeps the seven days in place.
+			def.Schedule[DayOfWeek.Tuesday].Position = 1;
+			def.Schedule.Delete(def.Schedule[DayOfWeek.Tuesday].ID);
+			Assert.Equal(new[] { -1, -1 }, new[] { def.Schedule[DayOfWeek.Tuesday].Position, new ScheduleDataTable(def.ID)[DayOfWeek.Tuesday].Position });
+			Assert.Equal(new[] { DayOfWeek.Tuesday, DayOfWeek.Saturday }, new[] { def.Schedule[DayOfWeek.Tuesday].DayOfWeek, def.Schedule[DayOfWeek.Saturday].DayOfWeek });
 			ExposuresRow exposure = Store(def, 100);
 			Assert.Equal(0, new ScheduleDataTable(def.ID)[DayOfWeek.Monday].Position);
 			Assert.NotNull(Exposures.FindByID(exposure.ID));
@@ -111,6 +163,11 @@ namespace ObteLix.Tests
 			Assert.Null(ExposureDefs.FindByID(def.ID));
 			Assert.Null(Exposures.FindByID(exposure.ID));
 			Assert.Equal(-1, new ScheduleDataTable(def.ID)[DayOfWeek.Monday].Position);
+
+			// A definition saved after its machine went is not stored, and Save says so.
+			def.Name = "6MV again";
+			Assert.ThrowsAny<Exception>(() => def.Save());
+			Assert.Null(ExposureDefs.FindByID(def.ID));
 		}
 
 		static ScaleFactorsRow ScaleFactor(double calFactor, double chamber8)
@@ -227,6 +284,8 @@ namespace ObteLix.Tests
 			// Rates per minute from the last frame of 800 ticks (2 s).
 			Assert.Equal(600, ((IRate)exposure)[0], 4);
 			Assert.Equal(1800, ((IRate)exposure)[7], 4);
+			// A threshold of 10 cGy at index 7: 0.5 x 10^2 + 2 x 10 counts over its offset of 87.
+			Assert.Equal(157, exposure.cGyToCounts(10));
 		}
 
 		[Fact]
