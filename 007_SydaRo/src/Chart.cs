@@ -12,7 +12,7 @@ namespace SydaRo
 	{
 		/// <summary>
 		/// Palette indexed by series number; entry 11 is also the colour for out-of-limit points,
-		/// so a twelfth series is drawn in the same red as error dots.
+		/// so a twelfth series is drawn in the same red as error dots; a thirteenth starts again at 0.
 		/// </summary>
 		private static Color[] itemColors = { 
 																Color.FromArgb(  0,  0,255) , 	//	0  blue
@@ -42,6 +42,7 @@ namespace SydaRo
 		System.Random rand = new Random();
 		private bool flagLoad=true;
 		private bool showZero=true;
+		private bool flagNoData=false;
 		private float m_YAxisMax;
 
 		private Font fntLabels = new Font("Tahoma",7,FontStyle.Regular);
@@ -98,8 +99,12 @@ namespace SydaRo
 			{
 				if(alDataSets==null || alDataSets.Count == 0)
 				{
-					//ds is empty
-					MessageBox.Show("No data for drawing");
+					//ds is empty; told once for each DrawGraph, not at every repaint
+					if(!flagNoData)
+					{
+						flagNoData=true;
+						MessageBox.Show("No data for drawing");
+					}
 					return;
 				}
 				for(i=0; i<alDataSets.Count; i++)
@@ -108,7 +113,11 @@ namespace SydaRo
 					ds=(Points[])(alDataSets[i]);
 					if(ds==null || ds.Length==0)
 					{
-						MessageBox.Show("Data set "+i.ToString()+ " is empty");
+						if(!flagNoData)
+						{
+							flagNoData=true;
+							MessageBox.Show("Data set "+i.ToString()+ " is empty");
+						}
 						return;
 					}
 				}
@@ -125,13 +134,16 @@ namespace SydaRo
 				numDataPoints=ds.Length;
 			}
 
-			if (numOnX == null)
-				numOnX = new string[numDataPoints];
+			// The sample's labels and any labels missing for the points go into a copy, so the
+			// caller's array is left as it is.
+			string[] labelsOnX = new string[numDataPoints];
+			if (numOnX != null && !flagLoad)
+				Array.Copy(numOnX, labelsOnX, Math.Min(numOnX.Length, numDataPoints));
 
 			for (i = 0; i < numDataPoints; i++)
 			{
 				if(flagLoad)
-					numOnX[i]=i.ToString();
+					labelsOnX[i]=i.ToString();
 			}
 
 			points = new Point[numDataPoints];
@@ -234,8 +246,8 @@ namespace SydaRo
 			bool drawLimit=false;
 			for (j=0; j<numDataSets; j++)
 			{
-				pen.Color = itemColors[j];
-				solidBrush.Color = itemColors[j];
+				pen.Color = itemColors[j % itemColors.Length];
+				solidBrush.Color = itemColors[j % itemColors.Length];
 				if (!flagLoad)
 				{
 					ds = null;
@@ -274,7 +286,7 @@ namespace SydaRo
 					{
 						solidBrush.Color=itemColors[11];
 						G.FillEllipse(solidBrush, points[i].X - 1, points[i].Y - 1, 3, 3);
-						solidBrush.Color=itemColors[j];
+						solidBrush.Color=itemColors[j % itemColors.Length];
 					}
 					else
 						G.FillEllipse(solidBrush, points[i].X - 1, points[i].Y - 1, 3, 3);
@@ -284,7 +296,7 @@ namespace SydaRo
 				{
 					solidBrush.Color=itemColors[11];
 					G.FillEllipse(solidBrush, points[numDataPoints-1].X - 1, points[numDataPoints-1].Y - 1, 3, 3);
-					solidBrush.Color=itemColors[j];
+					solidBrush.Color=itemColors[j % itemColors.Length];
 				}
 				else
 					G.FillEllipse(solidBrush, points[numDataPoints-1].X - 1, points[numDataPoints-1].Y - 1, 3, 3);
@@ -292,9 +304,9 @@ namespace SydaRo
 				string legend=null;
 				if (!flagLoad)
 				{
-					// Indexes the legend by series number; the default one-element legend array
-					// serves only the first series.
-					if (arLegend.Length != 0)
+					// Indexes the legend by series number; series past the legend array's end
+					// get no legend.
+					if (j < LegendArray.Length)
 						legend = arLegend[j];
 					else
 						legend="";
@@ -380,8 +392,8 @@ namespace SydaRo
 				for (i = 0; i < numDataPoints; i++)
 				{
 					G.DrawLine(pen, points[i].X, p1.Y, points[i].X, p.Y);
-					textSize = G.MeasureString(numOnX[i], fntLabels);
-					G.DrawString(numOnX[i], fntLabels, solidBrush,
+					textSize = G.MeasureString(labelsOnX[i], fntLabels);
+					G.DrawString(labelsOnX[i], fntLabels, solidBrush,
 						points[i].X - textSize.Width / 2, p.Y + deltaVer);
 				}
 			}
@@ -390,12 +402,12 @@ namespace SydaRo
 				for (i = 0; i<numDataPoints; i++)
 				{
 					G.DrawLine(pen, points[i].X, p1.Y, points[i].X, p.Y);
-					textSize = G.MeasureString(numOnX[i], fntLabels);
+					textSize = G.MeasureString(labelsOnX[i], fntLabels);
 					RectangleF rf=new RectangleF(points[i].X - textSize.Width / 2, p.Y + deltaVer, textSize.Width, textSize.Height);
 					if(rf.X>prect.Right+charSize.Width)
 					{
 						G.DrawLine(pen, points[i].X, p1.Y-delta2, points[i].X, p.Y-delta2);
-						G.DrawString(numOnX[i], fntLabels, solidBrush, rf);
+						G.DrawString(labelsOnX[i], fntLabels, solidBrush, rf);
 						prect=rf;
 					}
 				}
@@ -420,6 +432,7 @@ namespace SydaRo
 		public void DrawGraph()
 		{
 			flagLoad=false;
+			flagNoData=false;
 			Invalidate();
 		}
 

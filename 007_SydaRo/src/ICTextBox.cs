@@ -25,12 +25,18 @@ namespace SydaRo
 
 			//initialize the timer
 			fTimer = ICTimer.Instance;
-			// Every instance subscribes to the shared timer and never unsubscribes, so the handler
-			// stays attached after the control is gone.
+			// Every instance subscribes to the shared timer and unsubscribes when disposed.
 			fTimer.Tick+=new EventHandler(timer1_Tick);
 			// Setting the interval here changes it for every ICTextBox sharing the timer.
 			fTimer.Interval=flashIntrvl;
 			fTimer.Enabled=true;
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if(disposing)
+				fTimer.Tick-=new EventHandler(timer1_Tick);
+			base.Dispose(disposing);
 		}
 
 		protected override void OnPaintBackground(PaintEventArgs pevent)

@@ -82,12 +82,12 @@ namespace SydaRo
 				else
 					return itemColors[4];
 			}
-			// Throws when rangeMax equals rangeMin; rangeMin is not subtracted from m_Pos.
-			int nPercentPos = m_Pos*100/(m_Max-m_Min);
+			// Throws when rangeMax equals rangeMin.
+			int nPercentPos = (m_Pos-m_Min)*100/(m_Max-m_Min);
 			// Takes the last band whose start is below this percentage, so bands must be sorted
 			// ascending; the first band applies below all of them. An empty band list leaves index
 			// 0, red.
-			for (int i=alPercColor.Count-1;i>=0;--i)
+			for (int i=alPercentColor.Count-1;i>=0;--i)
 			{
 				percColor=null;
 				percColor = (PercentColor)alPercColor[i];

@@ -516,7 +516,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the GET CAL A code.
 		/// </summary>
 		public cmdGetCalA(byte numChambers)
-			: base((byte)0x11, false, new replyCalData(numChambers))
+			: base((byte)0x11, true, new replyCalData(numChambers))
 		{}
 	}
 
@@ -542,7 +542,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the GET CAL B code.
 		/// </summary>
 		public cmdGetCalB(byte numChambers)
-			: base((byte)0x12, false, new replyCalData(numChambers))
+			: base((byte)0x12, true, new replyCalData(numChambers))
 		{}
 	}
 
@@ -568,7 +568,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the GET CAL C code.
 		/// </summary>
 		public cmdGetCalC(byte numChambers)
-			: base((byte)0x13, false, new replyCalData(numChambers))
+			: base((byte)0x13, true, new replyCalData(numChambers))
 		{}
 	}
 }

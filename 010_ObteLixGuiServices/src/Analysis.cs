@@ -133,6 +133,7 @@ namespace ObteLix.GuiServices
 			// reach a disposed form.
 			m_Measure.OnNewFrame -= new Measurement.NewFrame(m_Measure_OnData);
 			m_Measure.OnMeasurementComplete -= new Measurement.MeasurementComplete(m_Measure_OnMeasurementComplete);
+			m_Measure.OnMeasurementCanceled -= new Measurement.MeasurementCanceled(m_Measure_OnMeasurementCanceled);
 			m_Measure = null;
 			base.Dispose( disposing );
 		}
@@ -973,7 +974,10 @@ namespace ObteLix.GuiServices
 						File.Delete(SaveAs.FullPath);
 					}
 					else if (msgResult == DialogResult.Cancel)
+					{
+						rk.Close();
 						return;
+					}
 				}
 
 				// The full file path, not just the folder, is stored under LastExportFolder.
@@ -984,7 +988,7 @@ namespace ObteLix.GuiServices
 				m_Measure.Exposure.SaveToFile(SaveAs.FullPath);
 			}
 
-			// The key is closed on every path except the Cancel return above.
+			// The key is closed on every path, the Cancel return above included.
 			rk.Close();
 		}
 

@@ -146,13 +146,14 @@ namespace ObteLix.GuiServices
 			Exposure = new ExposuresRow();
 			Exposure.ExposureDefsRow = new ExposureDefsRow();
 
-			// Handlers are attached after the Connect attempt. A missing detector from the factory
-			// causes a failure here, because the null check above covers only the connection.
-			detector.OnOverrange += new DetectorBase.Overrange(detector_OnOverrange);
+			// Handlers are attached after the Connect attempt, when the factory gave a detector.
+			if( detector != null )
+				detector.OnOverrange += new DetectorBase.Overrange(detector_OnOverrange);
 
 			m_ZeroDlg = new frmZero();
 
-			detector.OnMeasurementComplete += new DetectorBase.MeasurementComplete(detector_OnMeasurementComplete);
+			if( detector != null )
+				detector.OnMeasurementComplete += new DetectorBase.MeasurementComplete(detector_OnMeasurementComplete);
 		}
 
 
@@ -173,12 +174,12 @@ namespace ObteLix.GuiServices
 		}
 
 		/// <summary>
-		/// The finalizer disposes managed members too, so it can touch the detector and emulator
-		/// objects off the UI thread.
+		/// The finalizer leaves managed members alone, so it does not touch the detector, emulator
+		/// or controls off the UI thread.
 		/// </summary>
 		~Measurement()
 		{
-			Dispose( true );
+			Dispose( false );
 		}
 
 		#region Windows Form Designer generated code
@@ -980,6 +981,7 @@ namespace ObteLix.GuiServices
 					}
 					else if( result1 == DialogResult.Cancel )
 					{
+						key.Close();
 						return;
 					}
 				}
@@ -1376,10 +1378,9 @@ namespace ObteLix.GuiServices
 
 		private void detector_OnOverrangeInvoked(object sender, EventArgs e)
 		{
-			// The subscription removed is chosen by whether offsets exist on disk, not by the
-			// current phase. State is reset to Measure so a late completion event is not treated
-			// as zeroing.
-			if( IsZeroed )
+			// The subscription removed is chosen by the current phase. State is reset to Measure
+			// so a late completion event is not treated as zeroing.
+			if( StateMeasure == m_MeasurementState )
 			{
 				detector.NewData -= new DetectorBase.DataArrived(detector_NewData);
 			}

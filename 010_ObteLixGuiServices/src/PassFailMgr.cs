@@ -388,6 +388,7 @@ namespace ObteLix.GuiServices
             // appears.
             comboPassFail.DataSource = null;
             comboPassFail.DataSource = thePassFail;
+            comboPassFail.DisplayMember = "Name";
             comboPassFail.ValueMember = "ID";
             // Selecting by ID makes the new row current, so the bound text boxes switch to it.
             comboPassFail.SelectedValue = mymanfac.ID;

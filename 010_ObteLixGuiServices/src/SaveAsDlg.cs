@@ -178,6 +178,7 @@ namespace ObteLix.GuiServices
 			catch
 			{
                 // If the directory cannot be listed, the list stays cleared.
+                listView.EndUpdate();
                 return;
 			}
 
@@ -188,7 +189,7 @@ namespace ObteLix.GuiServices
 				lvItem.ImageIndex	= 1;
 				lvItem.SubItems.Add("");
 				lvItem.SubItems.Add("File Folder");
-				lvItem.SubItems.Add(System.IO.Directory.GetLastAccessTime(cSubDirs[iIndex]).ToString());
+				lvItem.SubItems.Add(System.IO.Directory.GetLastWriteTime(cSubDirs[iIndex]).ToString());
 				listView.Items.Add(lvItem);
 			}
 

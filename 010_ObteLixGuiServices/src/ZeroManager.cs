@@ -119,10 +119,11 @@ namespace ObteLix.GuiServices
 
         public void Zero()
         {
-            // Resetting the count and the stored frames lets Zero run again with a fresh frame
-            // sequence.
+            // Resetting the count, the stored frames and ZeroDone lets Zero run again with a fresh
+            // frame sequence.
             m_Manager.Clear();
             m_FrameCnt = 0;
+            zeroDone = false;
             m_detector.StartTrigger = Trigger.Manual;
             m_detector.StopTrigger = Trigger.Manual; 
             // This handler is attached on every call and detached once zeroing stops.

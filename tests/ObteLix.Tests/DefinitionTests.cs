@@ -177,6 +177,20 @@ namespace ObteLix.Tests
 		}
 
 		[Fact]
+		public void BaselineWithAnEmptyChamberIsReportedAndNotTaken()
+		{
+			ExposureDefsRow def = TestDatabase.Definition(TestDatabase.Machine("Linac B", CalculationMethods.IEC), "B");
+			ObteLix.GuiServices.Baseline.BaselineDlg dlg = new ObteLix.GuiServices.Baseline.BaselineDlg(def);
+			TestDatabase.Field<TextBox>(dlg, "txtChamber1").Text = "";
+			string shown = null;
+			using (new Answering(box => { shown = Answering.Text(box); box.Close(); }))
+				TestDatabase.Click(dlg, "btnOK_Click");
+			Assert.StartsWith("Attention", shown);
+			Assert.NotEqual(DialogResult.OK, dlg.DialogResult);
+			dlg.Dispose();
+		}
+
+		[Fact]
 		public void ComparerOrdersByTheGivenDaysSchedule()
 		{
 			MachinesRow machine = TestDatabase.Machine("Linac C", CalculationMethods.IEC);

@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using ObteLix.Detector;
 using OpenNETCF.IO.Serial;
@@ -68,6 +69,14 @@ namespace ObteLix.Tests
 				device.Close();
 				peer.Stop();
 			}
+		}
+
+		[Fact]
+		public void CalibrationReadsGoOutAsRequestsWithoutData()
+		{
+			MethodInfo packetize = typeof(Command).GetMethod("Packetize", BindingFlags.NonPublic | BindingFlags.Instance);
+			foreach (Command get in new Command[] { new cmdGetCalA(10), new cmdGetCalB(10), new cmdGetCalC(10) })
+				Assert.Equal(7, ((byte[])packetize.Invoke(get, null)).Length);
 		}
 
 		static byte[] Receive(Socket s, int n)

@@ -1,6 +1,8 @@
+using System;
 using System.Collections;
 using System.Drawing;
 using System.Reflection;
+using System.Windows.Forms;
 using T128Control;
 using Xunit;
 
@@ -28,6 +30,70 @@ namespace ObteLix.Tests
 			FieldInfo high = typeof(T128Control.T128Control).GetField("limitHigh", BindingFlags.NonPublic | BindingFlags.Instance);
 			Assert.Equal(90f, (float)low.GetValue(graph), 3);
 			Assert.Equal(110f, (float)high.GetValue(graph), 3);
+		}
+
+		static Bitmap Shown(Control control)
+		{
+			Bitmap shown = new Bitmap(control.Width, control.Height);
+			control.DrawToBitmap(shown, new Rectangle(0, 0, control.Width, control.Height));
+			return shown;
+		}
+
+		[Fact]
+		public void ChartDrawsThirteenSeriesOfSevenPointsWithTwoLabelsAndNoLegendAndTellsOfNoDataOnce()
+		{
+			SydaRo.Chart chart = new SydaRo.Chart();
+			chart.Size = new Size(248, 144);
+			string[] labels = { "a", "b" };
+			chart.LabelsOnX = labels;
+			// The sample drawn before DrawGraph leaves the caller's labels as they are.
+			Shown(chart).Dispose();
+			Assert.Equal(new[] { "a", "b" }, labels);
+			for (int s = 0; s < 13; s++)
+			{
+				SydaRo.Points[] points = new SydaRo.Points[7];
+				for (int i = 0; i < 7; i++)
+				{
+					points[i] = new SydaRo.Points();
+					points[i].Value = s + i;
+				}
+				chart.Series.Add(points);
+			}
+			chart.DrawGraph();
+			Shown(chart).Dispose();
+
+			SydaRo.Chart empty = new SydaRo.Chart();
+			empty.Size = new Size(248, 144);
+			empty.DrawGraph();
+			int boxes = 0;
+			using (new Answering(box => { boxes++; box.Close(); }))
+			{
+				Shown(empty).Dispose();
+				Shown(empty).Dispose();
+			}
+			Assert.Equal(1, boxes);
+		}
+
+		[Fact]
+		public void LevelMeterLightsTheShareOfItsRangeReachedAndTextBoxesLetGoOfTheTimer()
+		{
+			SydaRo.LevelMeterControl meter = new SydaRo.LevelMeterControl();
+			meter.Size = new Size(100, 10);
+			meter.rangeMin = 100;
+			meter.rangeMax = 200;
+			// Half the range; with no bands the reached segments are red, the others pale red.
+			meter.SetPos(150);
+			using (Bitmap shown = Shown(meter))
+			{
+				Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), shown.GetPixel(41, 5).ToArgb());
+				Assert.Equal(Color.FromArgb(220, 192, 192).ToArgb(), shown.GetPixel(61, 5).ToArgb());
+			}
+
+			SydaRo.ICTextBox box = new SydaRo.ICTextBox();
+			box.Dispose();
+			object timer = typeof(SydaRo.ICTextBox).GetField("fTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+			EventHandler tick = (EventHandler)typeof(Timer).GetField("Tick", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(timer);
+			Assert.True(tick == null || Array.TrueForAll(tick.GetInvocationList(), d => d.Target != box));
 		}
 	}
 }

@@ -148,6 +148,54 @@ namespace ObteLix.Tests
 		}
 
 		[Fact]
+		public void OverrangeWhileReZeroingUnhooksTheZeroFramesAndClosedViewsLetGo()
+		{
+			try
+			{
+				// A detector type the factory does not know: the form still opens.
+				DetectorType("NoSuchDetector");
+				new Measurement().Dispose();
+
+				DetectorType("ObteLix.Detector.Test.DetectorStub");
+				Offsets();
+				Measurement measure = new Measurement();
+				ObteLix.Detector.DetectorBase detector = Field<ObteLix.Detector.DetectorBase>(measure, "detector");
+				// Zeroing again (state StateZero1, zero frames hooked) over an earlier zero's file.
+				typeof(Measurement).GetField("m_MeasurementState", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(measure, 1);
+				detector.NewData += (ObteLix.Detector.DetectorBase.DataArrived)Delegate.CreateDelegate(typeof(ObteLix.Detector.DetectorBase.DataArrived), measure,
+					typeof(Measurement).GetMethod("detector_ZeroData", BindingFlags.NonPublic | BindingFlags.Instance));
+				using (new Answering(box => box.Close()))
+					Click(measure, "detector_OnOverrangeInvoked");
+				Assert.Null(Field<object>(detector, "dataArrived"));
+
+				new Analysis(measure).Dispose();
+				Assert.Null(Field<object>(measure, "OnMeasurementCanceled"));
+				measure.Dispose();
+			}
+			finally
+			{
+				DetectorType("ObteLix.Detector.ICDetector");
+			}
+		}
+
+		static void DetectorType(string type)
+		{
+			RegistryKey settings = Registry.LocalMachine.CreateSubKey("ObteLix");
+			settings.SetValue("DetectorType", type);
+			settings.Close();
+		}
+
+		[Fact]
+		public void SaveAsListStillUpdatesAfterAFolderThatCannotBeListed()
+		{
+			SaveAsDlg dlg = new SaveAsDlg();
+			dlg.CurrentDirectory = Path.Combine(dir, "missing");
+			typeof(SaveAsDlg).GetMethod("PopulateListView", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dlg, null);
+			Assert.False((bool)typeof(ListView).GetField("updating", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Field<ListView>(dlg, "listView")));
+			dlg.Dispose();
+		}
+
+		[Fact]
 		public void Emu7200RecordHoldsTheStampMachineEnergyAndDosesNormalizedToTheCax()
 		{
 			TcpListener recorder = new TcpListener(IPAddress.Loopback, 0);

@@ -46,8 +46,8 @@ namespace ObteLix.Detector.Test
 				// range 400 gives one frame about every second.
 				i += 40;
 				// A stop is checked every pass, so it ends collection within about 100 ms and
-				// still raises completion.
-				if (manualStopPressed)
+				// still raises completion; a collector that a later start has replaced stops too.
+				if (manualStopPressed || dataCollectionThread != Thread.CurrentThread)
 					break;
 
 				// range stays zero until SetRange is called, so then every pass emits a frame.
@@ -142,8 +142,8 @@ namespace ObteLix.Detector.Test
 			this.StopDataCollection = false;
 			manualStopPressed = false;
 
-			// Each start begins a new thread; a previous one is not stopped here, so starting
-			// twice runs two collectors.
+			// Each start begins a new thread; a previous one ends at its next pass, as it is no
+			// longer the current collector.
 			ThreadStart s = new ThreadStart(CollectData);
 			dataCollectionThread = new Thread(s);
 			dataCollectionThread.Start();

@@ -284,18 +284,26 @@ namespace ObteLix.GuiServices.Baseline
 		private void btnOK_Click(object sender, System.EventArgs e)
 		{
 			BaselinesRow row = new BaselinesRow();
-			// Convert.ToSingle throws FormatException on empty or non-numeric text, and it does so
-			// before anything is assigned to the definition.
-			row.Chamber1 = Convert.ToSingle(this.txtChamber1.Text);
-			row.Chamber2 = Convert.ToSingle(this.txtChamber2.Text);
-			row.Chamber3 = Convert.ToSingle(this.txtChamber3.Text);
-			row.Chamber4 = Convert.ToSingle(this.txtChamber4.Text);
-			row.Chamber5 = Convert.ToSingle(this.txtChamber5.Text);
-			row.Chamber6 = Convert.ToSingle(this.txtChamber6.Text);
-			row.Chamber7 = Convert.ToSingle(this.txtChamber7.Text);
-			row.Chamber8 = Convert.ToSingle(this.txtChamber8.Text);
-			row.Chamber9 = Convert.ToSingle(this.txtChamber9.Text);
-			row.Chamber10 = Convert.ToSingle(this.txtChamber10.Text);
+			// Convert.ToSingle throws FormatException on empty or non-numeric text, before anything
+			// is assigned to the definition; the bad entry is reported and the dialog stays open.
+			try
+			{
+				row.Chamber1 = Convert.ToSingle(this.txtChamber1.Text);
+				row.Chamber2 = Convert.ToSingle(this.txtChamber2.Text);
+				row.Chamber3 = Convert.ToSingle(this.txtChamber3.Text);
+				row.Chamber4 = Convert.ToSingle(this.txtChamber4.Text);
+				row.Chamber5 = Convert.ToSingle(this.txtChamber5.Text);
+				row.Chamber6 = Convert.ToSingle(this.txtChamber6.Text);
+				row.Chamber7 = Convert.ToSingle(this.txtChamber7.Text);
+				row.Chamber8 = Convert.ToSingle(this.txtChamber8.Text);
+				row.Chamber9 = Convert.ToSingle(this.txtChamber9.Text);
+				row.Chamber10 = Convert.ToSingle(this.txtChamber10.Text);
+			}
+			catch (FormatException ex)
+			{
+				MessageBox.Show("Attention:  " + ex.Message);
+				return;
+			}
 			// The new row is assigned to the definition only when it differs from the snapshot
 			// taken at construction; otherwise the existing row stays in place.
 			if( row != m_OriginalBaselineRow )
