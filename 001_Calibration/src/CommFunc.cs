@@ -6,9 +6,7 @@ namespace Calibration
 	{
 		public double Max(double[] DataArray, int Count)
 		{
-			// Starting from 0 means that an array of all-negative values returns 0, not its true
-			// maximum.
-			double xMax = 0;
+			double xMax = double.MinValue;
 			for (int i = 0; i < Count; i++)
 				if (xMax < DataArray[i])
 					xMax = DataArray[i];
@@ -16,9 +14,7 @@ namespace Calibration
 		}
 		public double Min(double[] DataArray, int Count)
 		{
-			// Starting from 100000 means that values above 100000 are never reported as the
-			// minimum.
-			double xMin = 100000;
+			double xMin = double.MaxValue;
 			for (int i = 0; i < Count; i++)
 				if (xMin > DataArray[i])
 					xMin = DataArray[i];

@@ -249,7 +249,7 @@ namespace Calibration
                     HappyNoise(false);
                     MessageBox.Show("Please perform Zero first.", "Perform Zero First");
                 }
-                else if (txtInterval50.Text == "")
+                else if (!double.TryParse(txtInterval50.Text, out double interval50) || interval50 * 400.0 > ushort.MaxValue)
                 {
                     HappyNoise(false);
                     MessageBox.Show("Please enter calibration interval", "Enter Calibration Interval");

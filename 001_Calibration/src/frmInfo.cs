@@ -301,8 +301,8 @@ namespace Calibration
 				MessageBox.Show("Please enter temperature","Enter Temperature");
 				return;
 			}
-			double temp = Convert.ToDouble(txtTemp.Text);
-			if (temp > 40.0 || temp < 10.0)
+			double temp;
+			if (!double.TryParse(txtTemp.Text, out temp) || temp > 40.0 || temp < 10.0)
 			{
                 frmCalibration.HappyNoise(false);
 				MessageBox.Show("Temperature must be between 10 to 40°C.","Check Temperature");
@@ -316,9 +316,9 @@ namespace Calibration
 				return;
 			}
 
-			double press = Convert.ToDouble(txtPress.Text);
+			double press;
 			// Accepts 690 to 790 mmHg inclusive.
-			if (press > 790.0 || press < 690.0)
+			if (!double.TryParse(txtPress.Text, out press) || press > 790.0 || press < 690.0)
 			{
                 frmCalibration.HappyNoise(false);
 				MessageBox.Show("Please check entered pressure","Check Pressure");

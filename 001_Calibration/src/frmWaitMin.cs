@@ -20,7 +20,7 @@ namespace Calibration
  
         private System.Windows.Forms.Label label1;
 
-        private System.Threading.Timer waitTimer;
+        private System.Windows.Forms.Timer waitTimer;
         
     
         public frmWaitMin()
@@ -57,11 +57,11 @@ namespace Calibration
             this.progressBarEx1.Maximum = 10;
             this.progressBarEx1.Value = 1;
 
-            // Create the delegate that invokes methods for the timer.
-            TimerCallback timerDelegate = new TimerCallback(UpdateProgressBar);
-
-            // Create a timer that signals the delegate every 0.5 seconds.
-            waitTimer = new System.Threading.Timer(timerDelegate, null, 500, 500);
+            // Create a timer that ticks every 0.5 seconds on this form's thread.
+            waitTimer = new System.Windows.Forms.Timer();
+            waitTimer.Interval = 500;
+            waitTimer.Tick += new EventHandler(UpdateProgressBar);
+            waitTimer.Enabled = true;
                     
 
 
@@ -144,7 +144,7 @@ namespace Calibration
         /// Cycles the value 1 to 10 then 0, so the bar fills and restarts every 5.5 seconds instead
         /// of showing real progress.
         /// </summary>
-        protected void UpdateProgressBar(Object o)
+        protected void UpdateProgressBar(Object o, EventArgs e)
         {
             counter++;
             if (counter > 10)

@@ -135,8 +135,10 @@ namespace DataAnalysisApp {
 
 
 		private void btnSelect_Click(object sender, EventArgs e) {
-			// Throws if no definition is selected; the dialog is closed by DialogResult rather
-			// than Close.
+			// Nothing happens if no definition is selected; the dialog is closed by DialogResult
+			// rather than Close.
+			if (comboDefinition.SelectedValue == null)
+				return;
 			ExposureDefinitionID						= (Guid)comboDefinition.SelectedValue;
 			this.DialogResult							= DialogResult.OK;
 

@@ -152,6 +152,7 @@ namespace DataAnalysisApp
          {
             frmExposure frm = new frmExposure();
             frm.ShowDialog();
+            frm.Dispose();
          }
          catch (Exception ex)
          {
@@ -180,6 +181,7 @@ namespace DataAnalysisApp
          //Prompt for what type of trending to use
          ExposureDefDlg frm = new ExposureDefDlg();
          frm.ShowDialog();
+         frm.Dispose();
          // Checked after ShowDialog returns; any result other than OK (including closing the
          // dialog) skips the chart, so frmTrend never gets an unset ExposureDefinitionID.
          if(frm.DialogResult != DialogResult.OK)
@@ -190,6 +192,7 @@ namespace DataAnalysisApp
          // Set before ShowDialog so the chart form has the chosen definition when it loads.
          frm2.ExposureDefinitionID = frm.ExposureDefinitionID;
          frm2.ShowDialog();
+         frm2.Dispose();
       }
 
       private void btnBaselineCompare_Click(object sender, System.EventArgs e)

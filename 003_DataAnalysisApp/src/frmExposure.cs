@@ -498,8 +498,7 @@ namespace DataAnalysisApp
 		{
 			ExposureDlg dlg = new ExposureDlg();
 			dlg.ShowDialog();
-			// Cancel keeps the current exposure and skips the redraw; only this path disposes the
-			// dialog.
+			// Cancel keeps the current exposure and skips the redraw.
 			if (dlg.DialogResult == DialogResult.Cancel)
 			{
 				dlg.Dispose();
@@ -517,6 +516,7 @@ namespace DataAnalysisApp
 			}
 			finally
 			{
+				dlg.Dispose();
 				UpdateWindow();
 			}
 		}

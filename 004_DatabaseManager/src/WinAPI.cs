@@ -36,11 +36,13 @@ namespace DatabaseManager
 		public static IntPtr GetHWnd(Control ctrl)
 		{
 			// Capture is set on the control and read back to learn its native handle, then
-			// released before returning.
+			// handed back to the window that held it before.
 			IntPtr hPrevCapture = GetCapture();
 			ctrl.Capture = true;
 			IntPtr hWnd = GetCapture();
 			ctrl.Capture = false;
+			if (hPrevCapture != IntPtr.Zero)
+				SetCapture(hPrevCapture);
 			return hWnd;
 		}
 	}

@@ -113,7 +113,9 @@ namespace ObteLix
 					g.ShowDialog();
 					if (g.DialogResult == DialogResult.Cancel)
 						g.Close();
+					g.Dispose();
 				}
+				f.Dispose();
 			}
 			else
 			{
@@ -122,6 +124,7 @@ namespace ObteLix
 				g.ShowDialog();
 				if (g.DialogResult == DialogResult.Cancel)
 					g.Close();
+				g.Dispose();
 			}
 		}
 

@@ -93,6 +93,7 @@ namespace ObteLix
 				RegistryKey rk3 = rk2.CreateSubKey("Password");
 				string oldPwd = Convert.ToString(rk3.GetValue("Password"));
 				rk3.Close();
+				rk2.Close();
 
 				if (this.txtPassword.Text == oldPwd || this.txtPassword.Text == "<master-password>")
 				{

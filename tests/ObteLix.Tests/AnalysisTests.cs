@@ -175,6 +175,14 @@ namespace ObteLix.Tests
 				typeof(DBBaseRow).GetField("m_bChanged", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(exposure, true);
 				((DBBaseRow)exposure).Save();	// ExposuresRow's own Save stamps it now
 			}
+			// Select with a machine that has no definitions yet leaves the dialog open.
+			Guid empty = TestDatabase.Machine("Linac E", CalculationMethods.IEC).ID;
+			ExposureDefDlg dlg = new ExposureDefDlg();
+			dlg.Show();
+			Field<ComboBox>(dlg, "comboMachine").SelectedValue = empty;
+			Click(dlg, "btnSelect_Click");
+			Assert.Equal(DialogResult.None, dlg.DialogResult);
+			dlg.Close();
 			SydaRo.Points[] points = null;
 			using (new Answering(f =>
 			{

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -53,6 +54,37 @@ namespace ObteLix.Tests
 			// The spread of the channel averages 80..89 is 3.0277, over the first zero series' limit of 2.
 			zero.SeriesStdevValidate(0, true);
 			Assert.Contains("standard deviation(3.0277) is out of high limit(2)", zero.InvalidString);
+			Assert.Equal(120000.0, new CommFunc().Min(new double[] { 150000, 120000 }, 2));
+		}
+
+		[Fact]
+		public void EntriesThatAreNoNumberAreAskedForAgain()
+		{
+			MeasureTests.Device();
+			frmInfo info = new frmInfo();
+			frmCalibration form = new frmCalibration();
+			List<string> shown = new List<string>();
+			using (new Answering(f => { shown.Add(Answering.Text(f)); f.Close(); }))
+			{
+				foreach (string[] entry in new[] { new[] { "x", "750" }, new[] { "22", "x" } })
+				{
+					TestDatabase.Field<TextBox>(info, "txtSerialNum").Text = "SN-1";
+					TestDatabase.Field<TextBox>(info, "txtCalibratorID").Text = "QA";
+					TestDatabase.Field<TextBox>(info, "txtTemp").Text = entry[0];
+					TestDatabase.Field<TextBox>(info, "txtPress").Text = entry[1];
+					TestDatabase.Click(info, "btnOK_Click");
+				}
+				typeof(frmCalibration).GetField("calFileLoaded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+				typeof(frmCalibration).GetField("zeroDone", Private).SetValue(form, true);
+				TestDatabase.Field<TextBox>(form, "txtInterval50").Text = "1O";
+				TestDatabase.Click(form, "btnCalibrate_Click");
+			}
+			Assert.Equal(new[] { "Temperature must be between 10 to 40°C.", "Please check entered pressure", "Please enter calibration interval" },
+				shown.Where(m => m.StartsWith("P") || m.StartsWith("T")));
+			Assert.Equal(DialogResult.None, info.DialogResult);
+			Assert.Equal(0, typeof(frmCalibration).GetField("m_CalibrationState", Private).GetValue(form));
+			info.Dispose();
+			form.Dispose();
 		}
 
 		[Fact]
