@@ -708,10 +708,10 @@ namespace ProcedureDefinitionApp
 			lbUnscheduled.Items.Clear();
 			lbScheduled.Items.Clear();
 			
-			if(comboDaySchedule.SelectedIndex == -1) 
+			if(comboDaySchedule.SelectedIndex == -1 || comboMachineSchedule.SelectedValue == null) 
 				return;
 				
-			// SelectedValue must be a machine ID here. With no machine selected, this line throws.
+			// SelectedValue is a machine ID here; with no machine selected the lists stay empty.
 			Guid machineID = new Guid(comboMachineSchedule.SelectedValue.ToString());
 			// The day items are listed Sunday to Saturday so that the index matches DayOfWeek
 			// values 0 to 6. Reordering the items would schedule the wrong day.

@@ -248,6 +248,7 @@ namespace ObteLix
 			SelectedIndex = 0;
 			this.GetNextIndexToPerform();
 			btnPerform_Click(null, EventArgs.Empty);
+			bPerformAll = false;
 		}
 
 		private void btnPerform_Click(object sender, System.EventArgs e)
@@ -265,8 +266,9 @@ namespace ObteLix
 			}
 
 			// A fourth subitem exists only when an exposure for this definition was found, and it
-			// holds that exposure's ID. The earlier row is deleted before the new one is measured,
-			// so declining the prompt leaves it untouched.
+			// holds that exposure's ID. The earlier row is deleted only once the new one is measured,
+			// so declining the prompt or cancelling later leaves it untouched.
+			ExposuresRow expRow = null;
 			if (lv.Items[lv.SelectedIndices[0]].SubItems.Count > 3)
 			{
 				string strExp;
@@ -283,9 +285,7 @@ namespace ObteLix
 
 					Guid guidExp = new Guid(strExp);
 
-					ExposuresRow expRow = Exposures.FindByID(guidExp);
-					expRow.Delete();
-					PopulateListViews();
+					expRow = Exposures.FindByID(guidExp);
 				}
 			}
 
@@ -316,9 +316,8 @@ namespace ObteLix
 				{
 					TempPressDlg tckDlg = new TempPressDlg();
 					tckDlg.ShowDialog();
-					// Cancelling the temperature and pressure dialog abandons the measurement. By
-					// this point any earlier exposure that was confirmed for overwrite has already
-					// been deleted.
+					// Cancelling the temperature and pressure dialog abandons the measurement. Any
+					// earlier exposure that was confirmed for overwrite is kept.
 					if (tckDlg.DialogResult == DialogResult.Cancel)
 					{
 						tckDlg.Dispose();
@@ -351,13 +350,15 @@ namespace ObteLix
 			if (measure.ShowDialog() == DialogResult.OK) 
 			{
                 Cursor.Current = Cursors.WaitCursor;
+				if (expRow != null)
+					expRow.Delete();
 				measure.Exposure.Save();
 				PopulateListViews();
                 this.GetNextIndexToPerform();
 
 				// In Perform All mode the next unmeasured row is run by recursion, so each
 				// successful measurement starts the next one. A cancel anywhere returns early and
-				// ends the chain, and the flag is never cleared here.
+				// ends the chain; btnPerformAll_Click clears the flag once the chain returns.
 				if (bPerformAll)
 				{
 					if (SelectedIndex >= 0 && SelectedIndex < lv.Items.Count)
@@ -481,7 +482,8 @@ namespace ObteLix
 
 		private void tabControl1_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-            this.PopulateListViews();
+			if (theSchedule != null)
+				this.PopulateListViews();
 		}
 
         private int SelectedIndex

@@ -792,8 +792,8 @@ namespace ObteLix
 		private void Validate_Range(object sender, ObteLix.GuiServices.Forms.ValidEventArgs e)
 		{
 			// The message is set before any check, so every invalid result carries it. A parse
-			// failure is caught and leaves Valid as it was. For example, 0.2 or 200 is rejected,
-			// while 0.25 and 163 pass.
+			// failure is caught and rejected too. For example, 0.2 or 200 is rejected, while 0.25
+			// and 163 pass.
 			e.Message = "Please enter a sample time between 0.25 and 163.";
 			try
 			{
@@ -807,7 +807,10 @@ namespace ObteLix
 				if (Convert.ToDouble(txtRange.Text) > 163)
 					e.Valid = false;
 			}
-			catch {}
+			catch
+			{
+				e.Valid = false;
+			}
 		}
 
 		private void Validate_Temperature(object sender, ObteLix.GuiServices.Forms.ValidEventArgs e)

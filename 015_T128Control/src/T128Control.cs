@@ -97,7 +97,7 @@ namespace T128Control
 			// objects from index 1 on; index 0 is never checked here.
 			if(flagLoad == false)
 			{
-				if((alDataSets == null) || (alDataSets.Count == 0))
+				if((alDataSets == null) || (alDataSets.Count < 2))
 				{
 					MessageBox.Show("No data for drawing");
 					return;
@@ -121,9 +121,11 @@ namespace T128Control
 			else
 			{
 				numDataSets = alDataSets.Count-1;
-				// The point count comes from the last data set checked above, so every set must
-				// have at least this many values or indexing below throws.
+				// The point count is that of the shortest data set checked above, so every set
+				// has at least this many values.
 				numDataPoints = ds.arfData.Length;
+				for(a = 1; a <= numDataSets; a++)
+					numDataPoints = Math.Min(numDataPoints, ((DataSets)alDataSets[a]).arfData.Length);
 			}
 			strFormats = new string[numDataPoints];
 			for(i=0;i<numDataPoints;i++)

@@ -136,8 +136,16 @@ namespace ObteLix.Tests
 			MachinesDataTable all = Machines.GetAll();
 			foreach (MachinesRow m in new System.Collections.ArrayList(all))
 				all.Delete(m.ID);
+			// With no machine yet the Schedule tab and ProcedureMeasure's other tab show empty lists.
+			ProcMeasure measure = new ProcMeasure();
+			measure.Show();
+			Field<TabControl>(measure, "tabControl1").SelectedIndex = 1;
+			measure.Dispose();
 			MainForm form = new MainForm();
 			form.Show();
+			Field<TabControl>(form, "tabControl1").SelectedIndex = 2;
+			Assert.Equal(0, Field<ListBox>(form, "lbUnscheduled").Items.Count);
+			Field<TabControl>(form, "tabControl1").SelectedIndex = 0;
 			foreach (string name in new string[] { "Linac N", "Linac M" })
 				using (new Answering(f => { Field<TextBox>(f, "txtName").Text = name; Click(f, "btnOK_Click"); }))
 					Click(form, "btnAddMachine_Click");

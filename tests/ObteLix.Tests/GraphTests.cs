@@ -95,5 +95,27 @@ namespace ObteLix.Tests
 			EventHandler tick = (EventHandler)typeof(Timer).GetField("Tick", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(timer);
 			Assert.True(tick == null || Array.TrueForAll(tick.GetInvocationList(), d => d.Target != box));
 		}
+
+		[Fact]
+		public void LabelsAloneOrSetsOfUnequalLengthDrawWithoutFailing()
+		{
+			T128Control.T128Control graph = new T128Control.T128Control();
+			graph.Size = new Size(248, 144);
+			string shownText = null;
+			graph.alData = new ArrayList { new string[] { "1", "2", "3" } };
+			graph.DrawGraph();
+			using (Bitmap shown = new Bitmap(248, 144))
+			{
+				// Labels without a data set are no data.
+				using (new Answering(box => { shownText = Answering.Text(box); box.Close(); }))
+					graph.DrawToBitmap(shown, new Rectangle(0, 0, 248, 144));
+				Assert.Equal("No data for drawing", shownText);
+				// The points shown are those that every set has.
+				graph.alData = new ArrayList { new string[] { "1", "2", "3" }, Set(100, 100), Set(90, 100, 110) };
+				graph.DrawToBitmap(shown, new Rectangle(0, 0, 248, 144));
+			}
+			FieldInfo points = typeof(T128Control.T128Control).GetField("numDataPoints", BindingFlags.NonPublic | BindingFlags.Instance);
+			Assert.Equal(2, (int)points.GetValue(graph));
+		}
 	}
 }

@@ -105,9 +105,12 @@ namespace ObteLix.Tests
 		[Fact]
 		public void TimeLimitRunGivesTheDoseOfItsFrames()
 		{
-			Device("--beam");
+			Device("--beam", "--noise", "0");
 			Offsets();
 			QuickMeasure form = Quick();
+			// A sample time that is no number is refused.
+			Field<ObteLix.GuiServices.Forms.TextBoxValidation>(form, "txtRange").Text = "0.5.";
+			Assert.False(Field<ObteLix.GuiServices.Forms.TextBoxValidation>(form, "txtRange").IsValid().Valid);
 			// 2 s of 0.5 s frames: 4 x 200 ticks x 0.264 counts = 211.2 counts, 105.6 cGy.
 			Measurement measure = Run(form, "radioStopTime", "txtStopTime", "2");
 			for (int i = 0; i < 10; i++)
@@ -249,6 +252,9 @@ namespace ObteLix.Tests
 			def.Save();
 			def.Schedule[DateTime.Now.DayOfWeek].Position = 0;
 			def.Schedule[DateTime.Now.DayOfWeek].Save();
+			ExposureDefsRow next = Definition(machine, "6MV " + Guid.NewGuid());
+			next.Schedule[DateTime.Now.DayOfWeek].Position = 1;
+			next.Schedule[DateTime.Now.DayOfWeek].Save();
 
 			ProcMeasure form = new ProcMeasure();
 			form.Show();
@@ -257,29 +263,34 @@ namespace ObteLix.Tests
 				if (m.ID == machine.ID)
 					machines.SelectedItem = m;
 			ListView list = Field<ListView>(form, "lv");
+			// A Perform All cancelled at the first setup, then a single Perform: it runs one setup.
+			using (new Answering(f => f.DialogResult = f is MeasureConfig ? DialogResult.Cancel : DialogResult.OK))
+				Click(form, "btnPerformAll_Click");
 			list.Items[0].Selected = true;
 			// OK to the setup shown, and Done once the results are in (and the record sent).
 			DateTime start = DateTime.Now, stamp = default(DateTime);
+			int setups = 0;
 			using (new Answering(f =>
 			{
 				if (f is Measurement && Field<Button>(f, "btnDone").Visible)
 					stamp = ((Measurement)f).Exposure.DateStamp;
 				if (!(f is Measurement) || Field<Button>(f, "btnDone").Visible)
-					f.DialogResult = DialogResult.OK;
+					f.DialogResult = f is MeasureConfig && setups++ > 0 ? DialogResult.Cancel : DialogResult.OK;
 			}))
 				Click(form, "btnPerform_Click");
+			Assert.Equal(1, setups);
 			Assert.InRange(stamp, start, DateTime.Now);
 			ExposuresDataTable today = Exposures.Get(def.ID, DateTime.Now);
 			Assert.Equal(1, today.Count);
 			Assert.InRange(today[0].Chamber8, 50, 56);
 			Assert.True(today[0].FlatXPass && today[0].FlatYPass && today[0].SymmXPass && today[0].SymmYPass && today[0].CaxPass);
 			Assert.Equal("Passed", list.Items[0].SubItems[2].Text);
-			// Yes to overwriting deletes the exposure: a cancelled setup leaves the row without one.
+			// Yes to overwriting, then a cancelled setup, keeps the exposure.
 			list.Items[0].Selected = true;
 			using (new Answering(f => f.DialogResult = f is MeasureConfig ? DialogResult.Cancel : DialogResult.Yes))
 				Click(form, "btnPerform_Click");
-			Assert.Equal(0, Exposures.Get(def.ID, DateTime.Now).Count);
-			Assert.Equal(2, list.Items[0].SubItems.Count);
+			Assert.Equal(today[0].ID, Exposures.Get(def.ID, DateTime.Now)[0].ID);
+			Assert.Equal(4, list.Items[0].SubItems.Count);
 			form.Dispose();
 		}
 
