@@ -525,11 +525,11 @@ namespace ObteLix.ServiceLayer
 			// line was written.
 			try
 			{
-				StreamWriter sw = new StreamWriter(
-					new FileStream(FileName, FileMode.Append));
-
-				sw.Write(sData);
-				sw.Close();
+				using (StreamWriter sw = new StreamWriter(
+					new FileStream(FileName, FileMode.Append)))
+				{
+					sw.Write(sData);
+				}
 				
 			}
 			catch (System.IO.IOException IOexp)
@@ -578,11 +578,11 @@ namespace ObteLix.ServiceLayer
 			
 			try
 			{
-				StreamWriter sw = new StreamWriter(
-					new FileStream(FileName, FileMode.Append));
-
-				sw.Write(sData);
-				sw.Close();
+				using (StreamWriter sw = new StreamWriter(
+					new FileStream(FileName, FileMode.Append)))
+				{
+					sw.Write(sData);
+				}
 				
 			}
 			catch (System.IO.IOException IOexp)

@@ -145,10 +145,9 @@ namespace ObteLix.ServiceLayer
                 cmd.IndexName = "idx_ExposureDefs_DateStamp";
                 object[] start, end;
                 start = new object[] { ExposureDefID, Day.Date };
-                // The end key is the last second of the day, and InclusiveEnd keeps it. For example,
-                // Day 2:30 PM gives a range from 00:00:00 to 23:59:59 of that date, so sub-second
-                // times after 23:59:59 are excluded.
-                end = new object[] { ExposureDefID, Day.Date.AddDays(1).AddSeconds(-1)};
+                // The end key is the last tick of the day, and InclusiveEnd keeps it. For example,
+                // Day 2:30 PM gives a range from 00:00:00 to 23:59:59.9999999 of that date.
+                end = new object[] { ExposureDefID, Day.Date.AddDays(1).AddTicks(-1)};
                 cmd.SetRange(DbRangeOptions.InclusiveEnd, start, end);
                 SqlCeDataReader dr = cmd.ExecuteReader();
 
