@@ -152,7 +152,7 @@ namespace ObteLix.Tests
 		[Fact]
 		public void AdministratorListStartsDatabaseManager()
 		{
-			Place("004_DatabaseManager", "Control Panel");
+			Place("DatabaseManager", "Control Panel");
 			frmAdministrator admin = new frmAdministrator();
 			admin.Show();
 			Field<TabControl>(admin, "tabControl1").SelectedIndex = 1;
