@@ -16,7 +16,7 @@ using static ObteLix.Tests.TestDatabase;
 namespace ObteLix.Tests
 {
 	/// <summary>
-	/// The data layer (011 on the SQL CE stand-in, in a database that 004's DBCreator made) and the
+	/// The data layer (ObteLix.ServiceLayer on the SQL CE stand-in, in a database that DatabaseManager's DBCreator made) and the
 	/// measurement arithmetic of ExposuresRow and Measurement.
 	/// </summary>
 	public class DataLayerTests
