@@ -210,7 +210,7 @@ namespace ObteLix.Tests
 		public void UnitInfoShowsTheDetectorsFirmwareAndTheCalibrationsSerialAndDate()
 		{
 			// The programs whose file versions it lists, at their device places.
-			foreach (string project in new[] { "DataAnalysisApp", "ProcedureDefinitionApp", "ProcedureMeasure", "014_ObteLix" })
+			foreach (string project in new[] { "DataAnalysisApp", "ProcedureDefinitionApp", "ProcedureMeasure", "QuickMeasure" })
 				ShellTests.Place(project, "7600");
 			MeasureTests.Device("--version", "2.1.3");
 			RegistryKey cal = Registry.LocalMachine.CreateSubKey(@"ObteLix\Calibration");

@@ -164,7 +164,7 @@ namespace ObteLix.Tests
 		[Fact]
 		public void DailyUserListStartsItsProgram()
 		{
-			Place("014_ObteLix", "7600");
+			Place("QuickMeasure", "7600");
 			frmUser user = new frmUser();
 			user.Show();
 			string started = Started(user, "listView1", 2);	// Quick Measure
