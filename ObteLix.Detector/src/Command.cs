@@ -399,7 +399,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the SET RANGE code.
 		/// </summary>
 		public cmdSetRange(replyRange data)
-			: base((byte)0x43, false, (CommandData)data)
+			: base((byte)0x43, false, data)
 		{}
 	}
 
@@ -425,7 +425,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the SET AUTO TRIG code.
 		/// </summary>
 		public cmdSetAutoTrig(replyAutoTrig data)
-			: base((byte)0x61, false, (CommandData)data)
+			: base((byte)0x61, false, data)
 		{}
 	}
 
@@ -451,7 +451,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the SET CONFIG code.
 		/// </summary>
 		public cmdSetConfig(replyConfig data)
-			: base((byte)0x4c, false, (CommandData)data)
+			: base((byte)0x4c, false, data)
 		{}
 	}
 
@@ -477,7 +477,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the SET CAL HDR code.
 		/// </summary>
 		public cmdSetCalHeader(replyCalHeader data)
-			: base((byte)0x50, false, (CommandData)data)
+			: base((byte)0x50, false, data)
 		{}
 	}
 
@@ -503,7 +503,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the SET CAL A code.
 		/// </summary>
 		public cmdSetCalA(replyCalData data)
-			: base((byte)0x51, false, (CommandData)data)
+			: base((byte)0x51, false, data)
 		{}
 	}
 
@@ -529,7 +529,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the SET CAL B code.
 		/// </summary>
 		public cmdSetCalB(replyCalData data)
-			: base((byte)0x52, false, (CommandData)data)
+			: base((byte)0x52, false, data)
 		{}
 	}
 
@@ -555,7 +555,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the SET CAL C code.
 		/// </summary>
 		public cmdSetCalC(replyCalData data)
-			: base((byte)0x53, false, (CommandData)data)
+			: base((byte)0x53, false, data)
 		{}
 	}
 

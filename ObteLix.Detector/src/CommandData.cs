@@ -399,8 +399,8 @@ namespace ObteLix.Detector
 			int i=0;
 			this.DetectorWidth = (ushort)((bArray[i]<<8) | bArray[i+1]);
 			i +=2;
-			this.NumChambers = (byte)(bArray[i++]);
-			this.ChamberResolution = (byte)(bArray[i++]);
+			this.NumChambers = bArray[i++];
+			this.ChamberResolution = bArray[i++];
 			this.TimerResolution = (ushort)((bArray[i]<<8) | bArray[i+1]);
 		}
 	}

@@ -85,7 +85,7 @@ namespace ObteLix.Detector
             //use the devices port
             PortName = "COM2:";
             portSettings = new HandshakeNone();
-            port = new Port(PortName, portSettings as DetailedPortSettings);
+            port = new Port(PortName, portSettings);
             port.Settings.BaudRate = BaudRates.CBR_57600;
 
             //we expect all data immediately
@@ -367,7 +367,7 @@ namespace ObteLix.Detector
 
         public override replyZero GetZero1()
         {
-            cmdGetZero1 c = new cmdGetZero1((byte)NumChambers);
+            cmdGetZero1 c = new cmdGetZero1(NumChambers);
              if (c.Send(port))
              {
                 return c.data as replyZero;
@@ -376,7 +376,7 @@ namespace ObteLix.Detector
         }
         public override replyZero GetZero2()
         {
-            cmdGetZero2 c = new cmdGetZero2((byte)NumChambers);
+            cmdGetZero2 c = new cmdGetZero2(NumChambers);
              if (c.Send(port))
              {
                  return c.data as replyZero;
@@ -387,7 +387,7 @@ namespace ObteLix.Detector
         public override replyData GetData()
         {
             // The chamber count tells the command how many values to read for each frame.
-            cmdGetData c = new cmdGetData((byte)NumChambers);
+            cmdGetData c = new cmdGetData(NumChambers);
             if(c.Send(port))
             {
                 return c.data as replyData;
