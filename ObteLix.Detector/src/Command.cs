@@ -229,7 +229,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the ACK code.
 		/// </summary>
 		public cmdACK()
-			: base((byte)0x06, false, null)
+			: base((byte)CommandID.ACK, false, null)
 		{}
 	}
 
@@ -242,7 +242,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the NAK code.
 		/// </summary>
 		public cmdNAK()
-			: base((byte)0x15, false, null)
+			: base((byte)CommandID.NAK, false, null)
 		{}
 	}
 
@@ -256,7 +256,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the ZERO code.
 		/// </summary>
 		public cmdZero()
-			: base((byte)0x01, false, null)
+			: base((byte)CommandID.Zero, false, null)
 		{}
 	}
 
@@ -269,7 +269,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the TRIGGER code.
 		/// </summary>
 		public cmdTrigger()
-			: base((byte)0x02, false, null)
+			: base((byte)CommandID.Trig, false, null)
 		{}
 	}
 
@@ -282,7 +282,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the RESET code.
 		/// </summary>
 		public cmdReset()
-			: base((byte)0x05, false, null)
+			: base((byte)CommandID.Reset, false, null)
 		{}
 	}
 
@@ -295,7 +295,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the HV ON code.
 		/// </summary>
 		public cmdHVOn()
-			: base((byte)0x71, false, null)
+			: base((byte)CommandID.HVOn, false, null)
 		{}
 	}
 
@@ -308,7 +308,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the HV OFF code.
 		/// </summary>
 		public cmdHVOff()
-			: base((byte)0x70, false, null)
+			: base((byte)CommandID.HVOff, false, null)
 		{}
 	}
 
@@ -321,7 +321,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the GET VERSION code.
 		/// </summary>
 		public cmdGetVersion()
-			: base((byte)0x0d, true, new replyVersion())
+			: base((byte)CommandID.GetVersion, true, new replyVersion())
 		{}
 	}
 
@@ -334,7 +334,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the GET STATUS code.
 		/// </summary>
 		public cmdGetStatus()
-			: base((byte)0x07, true, new replyStatus())
+			: base((byte)CommandID.GetStatus, true, new replyStatus())
 		{}
 	}
 
@@ -347,7 +347,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the GET ZERO#1 code.
 		/// </summary>
 		public cmdGetZero1(byte numChambers)
-			: base((byte)0x0a, true, new replyZero(numChambers))
+			: base((byte)CommandID.GetZero1, true, new replyZero(numChambers))
 		{}
 	}
 
@@ -360,7 +360,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the GET ZERO#2 code.
 		/// </summary>
 		public cmdGetZero2(byte numChambers)
-			: base((byte)0x0b, true, new replyZero(numChambers))
+			: base((byte)CommandID.GetZero2, true, new replyZero(numChambers))
 		{}
 	}
 
@@ -373,7 +373,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the GET DATA code.
 		/// </summary>
 		public cmdGetData(byte numChambers)
-			: base((byte)0x04, true, new replyData(numChambers))
+			: base((byte)CommandID.GetData, true, new replyData(numChambers))
 		{}
 	}
 
@@ -386,7 +386,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the GET TEMP & PRESS code.
 		/// </summary>
 		public cmdGetTempAndPress()
-			: base((byte)0x20, true, new replyTempAndPress())
+			: base((byte)CommandID.GetTempAndPress, true, new replyTempAndPress())
 		{}
 	}
 
@@ -399,7 +399,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the SET RANGE code.
 		/// </summary>
 		public cmdSetRange(replyRange data)
-			: base((byte)0x43, false, data)
+			: base((byte)CommandID.SetRange, false, data)
 		{}
 	}
 
@@ -412,7 +412,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the GET RANGE code.
 		/// </summary>
 		public cmdGetRange()
-			: base((byte)0x03, true, new replyRange())
+			: base((byte)CommandID.GetRange, true, new replyRange())
 		{}
 	}
 
@@ -425,7 +425,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the SET AUTO TRIG code.
 		/// </summary>
 		public cmdSetAutoTrig(replyAutoTrig data)
-			: base((byte)0x61, false, data)
+			: base((byte)CommandID.SetAutoTrig, false, data)
 		{}
 	}
 
@@ -438,7 +438,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the GET AUTO TRIG code.
 		/// </summary>
 		public cmdGetAutoTrig()
-			: base((byte)0x21, true, new replyAutoTrig())
+			: base((byte)CommandID.GetAutoTrig, true, new replyAutoTrig())
 		{}
 	}
 
@@ -451,7 +451,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the SET CONFIG code.
 		/// </summary>
 		public cmdSetConfig(replyConfig data)
-			: base((byte)0x4c, false, data)
+			: base((byte)CommandID.SetConfig, false, data)
 		{}
 	}
 
@@ -464,7 +464,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the GET CONFIG code.
 		/// </summary>
 		public cmdGetConfig()
-			: base((byte)0x0c, true, new replyConfig())
+			: base((byte)CommandID.GetConfig, true, new replyConfig())
 		{}
 	}
 
@@ -477,7 +477,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the SET CAL HDR code.
 		/// </summary>
 		public cmdSetCalHeader(replyCalHeader data)
-			: base((byte)0x50, false, data)
+			: base((byte)CommandID.SetCalHeader, false, data)
 		{}
 	}
 
@@ -490,7 +490,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the GET CAL HDR code.
 		/// </summary>
 		public cmdGetCalHeader()
-			: base((byte)0x10, true, new replyCalHeader())
+			: base((byte)CommandID.GetCalHeader, true, new replyCalHeader())
 		{}
 	}
 
@@ -503,7 +503,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the SET CAL A code.
 		/// </summary>
 		public cmdSetCalA(replyCalData data)
-			: base((byte)0x51, false, data)
+			: base((byte)CommandID.SetCalA, false, data)
 		{}
 	}
 
@@ -516,7 +516,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the GET CAL A code.
 		/// </summary>
 		public cmdGetCalA(byte numChambers)
-			: base((byte)0x11, true, new replyCalData(numChambers))
+			: base((byte)CommandID.GetCalA, true, new replyCalData(numChambers))
 		{}
 	}
 
@@ -529,7 +529,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the SET CAL B code.
 		/// </summary>
 		public cmdSetCalB(replyCalData data)
-			: base((byte)0x52, false, data)
+			: base((byte)CommandID.SetCalB, false, data)
 		{}
 	}
 
@@ -542,7 +542,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the GET CAL B code.
 		/// </summary>
 		public cmdGetCalB(byte numChambers)
-			: base((byte)0x12, true, new replyCalData(numChambers))
+			: base((byte)CommandID.GetCalB, true, new replyCalData(numChambers))
 		{}
 	}
 
@@ -555,7 +555,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the SET CAL C code.
 		/// </summary>
 		public cmdSetCalC(replyCalData data)
-			: base((byte)0x53, false, data)
+			: base((byte)CommandID.SetCalC, false, data)
 		{}
 	}
 
@@ -568,7 +568,7 @@ namespace ObteLix.Detector
 		/// Lonely class constructor to hold the GET CAL C code.
 		/// </summary>
 		public cmdGetCalC(byte numChambers)
-			: base((byte)0x13, true, new replyCalData(numChambers))
+			: base((byte)CommandID.GetCalC, true, new replyCalData(numChambers))
 		{}
 	}
 }

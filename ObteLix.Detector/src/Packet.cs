@@ -119,13 +119,13 @@ namespace ObteLix.Detector
 		public bool IsACK()
 		{
 			// ACK and NAK carry no payload, so a valid one has a data size of exactly 2.
-			return ((this.command == 0x06)
+			return ((this.command == (byte)CommandID.ACK)
 				&& (this.dataSize == 2));
 		}
 
 		public bool IsNAK()
 		{
-			return ((this.command == 0x15)
+			return ((this.command == (byte)CommandID.NAK)
 				&& (this.dataSize == 2));
 		}
 
