@@ -207,10 +207,10 @@ namespace T128Control
 			{
 				if(i == 0)
 					if(numDataPoints <= 10)
-						Points[i].X = (int)pntZero.X + (int)offsetX;
-					else Points[i].X = (int)pntZero.X;
+						Points[i].X = pntZero.X + (int)offsetX;
+					else Points[i].X = pntZero.X;
 				else
-					Points[i].X = (int)(Points[0].X + (int)(stepX*i));
+					Points[i].X = Points[0].X + (int)(stepX*i);
 			}
 			for(a = 1; a <= numDataSets; a++)
 			{
@@ -223,9 +223,9 @@ namespace T128Control
 				}
 				for(b = 0; b < numDataPoints; b++)
 					if(flagLoad == false)
-						Points[b].Y = (int)pntZero.Y - (int)(ds.arfData[b]
+						Points[b].Y = pntZero.Y - (int)(ds.arfData[b]
 							/axisMaxValue*90.0f*kludgeY);
-					else Points[b].Y = (int)pntZero.Y-(int)(0.2f*b*90.0f*kludgeY);
+					else Points[b].Y = pntZero.Y-(int)(0.2f*b*90.0f*kludgeY);
 
 				for(i=0; i<numDataPoints-1; i++)
 				{
@@ -234,27 +234,27 @@ namespace T128Control
 					if((Points[i].Y <= limitHigh1) || (Points[i].Y >= limitLow1) || (Points[i].Y <= newpoint))
 					{
 						brush.Color = Color.Red;
-						g.FillEllipse(brush, (int)Points[i].X-1,
-							(int)Points[i].Y-1, 3, 3);
+						g.FillEllipse(brush, Points[i].X-1,
+							Points[i].Y-1, 3, 3);
 						brush.Color = Color.Black;
 					}
 					else
-						g.FillEllipse(brush, (int)Points[i].X-1,
-							(int)Points[i].Y-1, 3, 3);
-					g.DrawLine(pen,(int)Points[i].X,(int)Points[i].Y, 
-						(int)Points[i+1].X,(int)Points[i+1].Y);
+						g.FillEllipse(brush, Points[i].X-1,
+							Points[i].Y-1, 3, 3);
+					g.DrawLine(pen,Points[i].X,Points[i].Y, 
+						Points[i+1].X,Points[i+1].Y);
 				}
 				// Draw the last point
 				if((Points[numDataPoints-1].Y <= limitHigh1) || (Points[numDataPoints-1].Y >= limitLow1) || (Points[numDataPoints-1].Y <= newpoint))
 				{
 					brush.Color = Color.Red;
-					g.FillEllipse(brush, (int)Points[numDataPoints-1].X-1,
-						(int)Points[numDataPoints-1].Y-1, 3, 3);
+					g.FillEllipse(brush, Points[numDataPoints-1].X-1,
+						Points[numDataPoints-1].Y-1, 3, 3);
 					brush.Color = Color.Black;
 				}
 				else
-					g.FillEllipse(brush, (int)Points[numDataPoints-1].X-1,
-						(int)Points[numDataPoints-1].Y-1, 3, 3);
+					g.FillEllipse(brush, Points[numDataPoints-1].X-1,
+						Points[numDataPoints-1].Y-1, 3, 3);
 			}
 			pen.Color = Color.Black;
 			brush.Color = Color.Black;
@@ -266,11 +266,11 @@ namespace T128Control
 			{
 				// Tick labels are multiples of stepValue; the zero tick gets a label but no mark.
 				pntStart.Y = pntEnd.Y =
-					(int)pntZero.Y-(int)(stepY*i);
+					pntZero.Y-(int)(stepY*i);
 				if(i != 0)
-					g.DrawLine(pen, (int)pntStart.X,
-						(int)pntStart.Y, (int)pntEnd.X,
-						(int)pntEnd.Y);
+					g.DrawLine(pen, pntStart.X,
+						pntStart.Y, pntEnd.X,
+						pntEnd.Y);
 				string strFormat = (stepValue*i).ToString("F0");
 				strSize = g.MeasureString(strFormat, this.fntLabels);
 				g.DrawString(strFormat, this.fntLabels, brush, 
@@ -292,8 +292,8 @@ namespace T128Control
 				pntStart.Y += (int)blank.Height;
 			}
 			// Draw limits
-			pntStart.X = (int)Points[0].X-(int)offYaxisMark;
-			pntEnd.X = (int)Points[numDataPoints-1].X+(int)offYaxisMark;
+			pntStart.X = Points[0].X-(int)offYaxisMark;
+			pntEnd.X = Points[numDataPoints-1].X+(int)offYaxisMark;
 			pntStart.Y = pntEnd.Y =
 				limitHigh1;
 			g.DrawLine(pen, pntStart.X, pntStart.Y, pntEnd.X, pntEnd.Y);
@@ -303,14 +303,14 @@ namespace T128Control
 			brush.Color = Color.Black;
 			pen.Color = Color.Black;
 			// Draw x-axis arrows
-			pntStart.Y = (int)pntZero.Y-(int)offXaxisMark;
-			pntEnd.Y = (int)pntZero.Y;
+			pntStart.Y = pntZero.Y-(int)offXaxisMark;
+			pntEnd.Y = pntZero.Y;
 			if(numDataPoints <= 10)
 			{
 				for(i=0; i < numDataPoints; i++)
 				{
-					g.DrawLine(pen,(int)Points[i].X,pntStart.Y,
-						(int)Points[i].X,pntEnd.Y);
+					g.DrawLine(pen,Points[i].X,pntStart.Y,
+						Points[i].X,pntEnd.Y);
 					strSize = g.MeasureString(strFormats[i], this.fntLabels);
 					g.DrawString(strFormats[i], this.fntLabels, brush,
 						(float)Points[i].X-strSize.Width/2,
@@ -321,15 +321,15 @@ namespace T128Control
 			{
 				for(i=0; i < numDataPoints; i++)
 				{
-					g.DrawLine(pen,(int)Points[i].X,pntStart.Y,
-						(int)Points[i].X,pntEnd.Y);
+					g.DrawLine(pen,Points[i].X,pntStart.Y,
+						Points[i].X,pntEnd.Y);
 					// With many points only every fifth point gets a longer mark and a label to
 					// avoid crowding.
 					if((i + 1) % 5 == 0)
 					{
-						g.DrawLine(pen,(int)Points[i].X,
+						g.DrawLine(pen,Points[i].X,
 							pntStart.Y - (int)offXaxisMark,
-							(int)Points[i].X,
+							Points[i].X,
 							pntEnd.Y - (int)offXaxisMark);
 						strSize = g.MeasureString(strFormats[i], this.fntLabels);
 						g.DrawString(strFormats[i], this.fntLabels, brush,
