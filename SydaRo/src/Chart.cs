@@ -87,7 +87,7 @@ namespace SydaRo
 			chartMin = 100000000.0F;
 
 			if (m_YAxisMax != 0)
-				chartMax = (float)m_YAxisMax;
+				chartMax = m_YAxisMax;
 
 			j = 0;
 			k = 0;

@@ -83,7 +83,7 @@ namespace SydaRo
 			}
 			else
 				str=strText;
-			float strtY=(float)(Height-textSize.Height-1)/2;
+			float strtY=(Height-textSize.Height-1)/2;
 			G.DrawString(str, fntText, solidBrush, j+4, strtY);
 
 			e.DrawImage(B, j, k);
