@@ -22,8 +22,8 @@ public class frmSetPassword : Form
     {
         this.InitializeComponent();
         this.AlphaEntry = new AlphaNumeric();
-        this.AlphaEntry.AddControl((Control) this.txtNewPsw);
-        this.AlphaEntry.AddControl((Control) this.txtConfirmPsw);
+        this.AlphaEntry.AddControl(this.txtNewPsw);
+        this.AlphaEntry.AddControl(this.txtConfirmPsw);
     }
 
     protected override void Dispose(bool disposing)
@@ -75,13 +75,13 @@ public class frmSetPassword : Form
         this.chkLogonRequired.Text = "Logon Required";
         this.ClientSize = new Size(282, 112);
         this.ControlBox = false;
-        this.Controls.Add((Control) this.chkLogonRequired);
-        this.Controls.Add((Control) this.label2);
-        this.Controls.Add((Control) this.label1);
-        this.Controls.Add((Control) this.btnOK);
-        this.Controls.Add((Control) this.btnCancel);
-        this.Controls.Add((Control) this.txtConfirmPsw);
-        this.Controls.Add((Control) this.txtNewPsw);
+        this.Controls.Add(this.chkLogonRequired);
+        this.Controls.Add(this.label2);
+        this.Controls.Add(this.label1);
+        this.Controls.Add(this.btnOK);
+        this.Controls.Add(this.btnCancel);
+        this.Controls.Add(this.txtConfirmPsw);
+        this.Controls.Add(this.txtNewPsw);
         this.Font = new Font("Tahoma", 8.25f, FontStyle.Regular);
         this.Location = new Point(0, 4);
         this.Text = "Set Password";
@@ -122,17 +122,17 @@ public class frmSetPassword : Form
                     return;
                 }
                 RegistryKey subKey1 = registryKey.CreateSubKey("Password");
-                subKey1.SetValue("Password", (object) this.txtNewPsw.Text);
+                subKey1.SetValue("Password", this.txtNewPsw.Text);
                 subKey1.Close();
                 RegistryKey subKey2 = registryKey.CreateSubKey("LogonRequired");
-                subKey2.SetValue("LogonRequired", (object) "true");
+                subKey2.SetValue("LogonRequired", "true");
                 Dispatcher.logonRequired = true;
                 subKey2.Close();
             }
             else
             {
                 RegistryKey subKey = registryKey.CreateSubKey("LogonRequired");
-                subKey.SetValue("LogonRequired", (object) "false");
+                subKey.SetValue("LogonRequired", "false");
                 subKey.Close();
                 Dispatcher.logonRequired = false;
             }
