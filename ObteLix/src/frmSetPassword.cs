@@ -121,19 +121,19 @@ public class frmSetPassword : Form
                     MessageBox.Show("The password you typed do not match.");
                     return;
                 }
-                RegistryKey subKey1 = registryKey.CreateSubKey("Password");
-                subKey1.SetValue("Password", this.txtNewPsw.Text);
-                subKey1.Close();
-                RegistryKey subKey2 = registryKey.CreateSubKey("LogonRequired");
-                subKey2.SetValue("LogonRequired", "true");
+                RegistryKey passwordKey = registryKey.CreateSubKey("Password");
+                passwordKey.SetValue("Password", this.txtNewPsw.Text);
+                passwordKey.Close();
+                RegistryKey logonRequiredKey = registryKey.CreateSubKey("LogonRequired");
+                logonRequiredKey.SetValue("LogonRequired", "true");
                 Dispatcher.logonRequired = true;
-                subKey2.Close();
+                logonRequiredKey.Close();
             }
             else
             {
-                RegistryKey subKey = registryKey.CreateSubKey("LogonRequired");
-                subKey.SetValue("LogonRequired", "false");
-                subKey.Close();
+                RegistryKey logonRequiredKey = registryKey.CreateSubKey("LogonRequired");
+                logonRequiredKey.SetValue("LogonRequired", "false");
+                logonRequiredKey.Close();
                 Dispatcher.logonRequired = false;
             }
             registryKey.Close();
