@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using OpenNETCF.Win32;
 
-#nullable disable
 namespace ObteLix;
 
 public class frmSetPassword : Form
