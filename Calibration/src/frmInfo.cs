@@ -426,7 +426,7 @@ namespace Calibration
 
 		private void btnExport_Click(object sender, System.EventArgs e)
 		{
-			frmExprotData dialog = new frmExprotData();
+			frmExportData dialog = new frmExportData();
 			
 			dialog.ShowDialog();
 

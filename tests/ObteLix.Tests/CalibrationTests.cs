@@ -163,7 +163,7 @@ namespace ObteLix.Tests
 			source.Close();
 			string first = Path.Combine(Path.GetTempPath(), "obtelix-cal1.csv");
 			string second = Path.Combine(Path.GetTempPath(), "obtelix-cal2.csv");
-			frmExprotData.Export(first);
+			frmExportData.Export(first);
 			Assert.StartsWith("Sr90,S-1,1/2/2024,5.271,13.7,", File.ReadAllText(first));
 			Assert.Contains("\r\nb,470,471,472,473,474,475,476,477,478,479,,,,\r\n", File.ReadAllText(first));
 
@@ -171,7 +171,7 @@ namespace ObteLix.Tests
 			cal.CreateSubKey("Chamber3").SetValue("B", "1");
 			Import(first);
 			Assert.Equal("SN-42", ObteLix.Util.SystemSettings.SerialNumber);
-			frmExprotData.Export(second);
+			frmExportData.Export(second);
 			Assert.Equal(File.ReadAllText(first), File.ReadAllText(second));
 			cal.Close();
 		}

@@ -13,7 +13,7 @@ namespace Calibration
 	/// layout frmCalibration.saveToFile writes, which frmInfo's Import reads back. OK writes the
 	/// file, Cancel leaves without writing.
 	/// </summary>
-	public class frmExprotData : System.Windows.Forms.Form
+	public class frmExportData : System.Windows.Forms.Form
 	{
 		private System.Windows.Forms.Label label1;
 		private System.Windows.Forms.TextBox txtFile;
@@ -21,7 +21,7 @@ namespace Calibration
 		private System.Windows.Forms.Button btnOK;
 		private System.Windows.Forms.Button btnCancel;
 
-		public frmExprotData()
+		public frmExportData()
 		{
 			InitializeComponent();
 			txtFile.Text = @"\Storage Card\" + SystemSettings.SerialNumber + ".csv";
@@ -72,7 +72,7 @@ namespace Calibration
 			this.btnCancel.Text = "Cancel";
 			this.btnCancel.DialogResult = DialogResult.Cancel;
 			// 
-			// frmExprotData
+			// frmExportData
 			// 
 			this.ClientSize = new System.Drawing.Size(314, 191);
 			this.ControlBox = false;
