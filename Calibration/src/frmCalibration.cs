@@ -60,7 +60,7 @@ namespace Calibration
         private bool startError = false;
         private bool HVOn = false;
         private bool commOK = false;
-        private int m_CalibrationState = 0;
+        private int m_CalibrationState = StateZero;
 
 		private System.Windows.Forms.Label label4;
         private System.Windows.Forms.TextBox txtInterval50;
@@ -1019,7 +1019,7 @@ namespace Calibration
                     errorStop = false;
                     // Back to the idle state, so the next Calibrate click starts again with a wait
                     // run.
-                    m_CalibrationState = 0;
+                    m_CalibrationState = StateZero;
                     m_detector.NewData -= new ObteLix.Detector.DetectorBase.DataArrived(detector_OnData);
                 }
                 else
@@ -1028,7 +1028,7 @@ namespace Calibration
                     m_detector.NewData -= new ObteLix.Detector.DetectorBase.DataArrived(detector_OnData);
                     working = false;
                     btnZero.Enabled = true;
-                    m_CalibrationState = 0;
+                    m_CalibrationState = StateZero;
 
                     // Coefficients are computed only when the manager accepts the data. The
                     // message is shown in both cases.
