@@ -103,7 +103,7 @@ namespace Calibration
 		public int Add(replyData value)
 		{
 			int retVal;
-			retVal = List.Add((object)value);
+			retVal = List.Add(value);
 			// Add and Remove trigger a recalculation; Insert and the indexer setter do not.
 			OnReCalc();
 			return retVal;
@@ -111,24 +111,24 @@ namespace Calibration
 
 		public int IndexOf(replyData value)
 		{
-			return (List.IndexOf((object)value));
+			return (List.IndexOf(value));
 		}
 
 
 
 		public void Insert(int index, replyData value)
 		{
-			List.Insert(index, (object)value);
+			List.Insert(index, value);
 		}
 		public void Remove(replyData value)
 		{
-			List.Remove((object)value);
+			List.Remove(value);
 			OnReCalc();
 		}
 
 		public bool Contains(replyData value)
 		{
-			return (List.Contains((object)value));
+			return (List.Contains(value));
 		}
 
 		/// <summary>
