@@ -78,8 +78,8 @@ namespace Calibration
                 sum1 += this[i].ADCData[Channel];
                 sum2 += Math.Pow(this[i].ADCData[Channel], 2);
             }
-            double kx5 = ((this.List.Count * sum2) - Math.Pow(sum1, 2));
-            double fSigma = Math.Sqrt(kx5 / (this.List.Count * (this.List.Count - 1)));
+            double numerator = ((this.List.Count * sum2) - Math.Pow(sum1, 2));
+            double fSigma = Math.Sqrt(numerator / (this.List.Count * (this.List.Count - 1)));
             return fSigma;
 		}
 
@@ -247,19 +247,19 @@ namespace Calibration
 		public void SerialMaxValidate(int Series, bool zero)
 		{
 			// ---------------------------- serial maximum
-			double somevalue;
+			double limit;
 			InvalidString = "";
 			// The high limit is mean + 4 sigma; for example, mean 720 and sigma 10 give 760. A
 			// maximum below the mean is also rejected.
-			somevalue = (seriesAverage + 4 * (seriesStdev));
-			if (seriesMax > somevalue)
+			limit = (seriesAverage + 4 * (seriesStdev));
+			if (seriesMax > limit)
 				if (zero)
 				{
-					InvalidString = "Zero data serial " + Series + " maximum(" + seriesMax.ToString("F4") + ") is out of high limit(" + somevalue.ToString("F4") + ").\r\nStop calibration?";
+					InvalidString = "Zero data serial " + Series + " maximum(" + seriesMax.ToString("F4") + ") is out of high limit(" + limit.ToString("F4") + ").\r\nStop calibration?";
 				}
 				else
 				{
-					InvalidString = "Calibration data maximum(" + seriesMax.ToString("F4") + ") is out of high limit(" + somevalue.ToString("F4") + ").\r\nStop calibration?";
+					InvalidString = "Calibration data maximum(" + seriesMax.ToString("F4") + ") is out of high limit(" + limit.ToString("F4") + ").\r\nStop calibration?";
 				}
 
 			if (seriesMax < seriesAverage)
@@ -279,10 +279,10 @@ namespace Calibration
 		public void SerialMinValidate(int Series, bool zero)
 		{
 			// ---------------------------- serial minimum
-			double somevalue;
+			double limit;
 			InvalidString = "";
 			// The low limit is mean - 4 sigma; a minimum above the mean is also rejected.
-			somevalue = (seriesAverage - 4 * (seriesStdev));
+			limit = (seriesAverage - 4 * (seriesStdev));
 			if (seriesMin > seriesAverage)
 				if (zero)
 				{
@@ -293,14 +293,14 @@ namespace Calibration
 					InvalidString = "Calibration data minimum(" + seriesMin.ToString("F4") + ") is out of high limit(" + seriesAverage.ToString("F4") + ").\r\nStop calibration?";
 				}
 
-			if (seriesMin < somevalue)
+			if (seriesMin < limit)
 				if (zero)
 				{
-					InvalidString = "Zero data serial " + Series + " minimum(" + seriesMin.ToString("F4") + ") is out of low limit(" + somevalue.ToString("F4") + ").\r\nStop calibration?";
+					InvalidString = "Zero data serial " + Series + " minimum(" + seriesMin.ToString("F4") + ") is out of low limit(" + limit.ToString("F4") + ").\r\nStop calibration?";
 				}
 				else
 				{
-					InvalidString = "Calibration data minimum(" + seriesMin.ToString("F4") + ") is out of low limit(" + somevalue.ToString("F4") + ").\r\nStop calibration?";
+					InvalidString = "Calibration data minimum(" + seriesMin.ToString("F4") + ") is out of low limit(" + limit.ToString("F4") + ").\r\nStop calibration?";
 				}
 
 

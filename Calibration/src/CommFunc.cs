@@ -32,8 +32,8 @@ namespace Calibration
 			}
 			// This is the same one-pass sample formula as in CalData; a Count of 1 divides by zero
 			// and gives NaN.
-			double kx5 = ((Count * sum2) - Math.Pow(sum1, 2));
-			double fSigma = Math.Sqrt(kx5 / (Count * (Count - 1)));
+			double numerator = ((Count * sum2) - Math.Pow(sum1, 2));
+			double fSigma = Math.Sqrt(numerator / (Count * (Count - 1)));
 			return fSigma;
 		}
 
