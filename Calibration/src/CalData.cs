@@ -13,7 +13,7 @@ namespace Calibration
 
 		/// <summary>
 		/// The series statistics and AverageTicks are public and read by the validators here, but
-		/// none of them is computed in this class.
+		/// none of them is computed in this file.
 		/// </summary>
 		public double seriesAverage;
 		double seriesStdev;
