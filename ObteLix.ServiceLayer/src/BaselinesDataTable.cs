@@ -18,7 +18,7 @@ namespace ObteLix.ServiceLayer {
 			foreach (BaselinesRow row in List) 
 			{
 				if (row.ID == ID)
-					return ((BaselinesRow)(row));
+					return row;
 			}
 			return null;
 		}

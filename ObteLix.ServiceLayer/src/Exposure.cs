@@ -297,7 +297,7 @@ namespace ObteLix.ServiceLayer
 			{
 				// The Varian method divides the spread by the middle chamber. Example: readings
 				// 98, 100, 102 give (102 - 98) / 100 * 100 = 4.
-				flatness = (maxFlt - minFlt) / (double)dArray[numCalcChambers/2] * 100.0;
+				flatness = (maxFlt - minFlt) / dArray[numCalcChambers/2] * 100.0;
 			}
 			else
 			{
@@ -316,7 +316,7 @@ namespace ObteLix.ServiceLayer
 			{
 				// Compares each chamber with its mirror across the middle and keeps the ratio that
 				// deviates most, with its sign. A zero reading at index i gives infinity.
-				temp = (double)dArray[numCalcChambers-1-i]/(double)dArray[i] - 1;
+				temp = dArray[numCalcChambers-1-i]/dArray[i] - 1;
 				if (Math.Abs(summ) < Math.Abs(temp))
 				{
 					summ = temp;
@@ -337,13 +337,13 @@ namespace ObteLix.ServiceLayer
 			// Adds half the difference between the middle and first points to the left sum. The
 			// right side gets the same with the last point. Because of these corrections the two
 			// halves are not plain sums of the readings.
-			summ = summ + ((double)dArray[halfPlane]-(double)dArray[0])/2.0;
+			summ = summ + (dArray[halfPlane]-dArray[0])/2.0;
 			temp = 0;
 			for (int i = halfPlane+1; i < numCalcChambers;i++)
 			{
 				temp = temp+dArray[i];
 			}
-			temp = temp + ((double)dArray[halfPlane]-(double)dArray[numCalcChambers-1])/2.0;
+			temp = temp + (dArray[halfPlane]-dArray[numCalcChambers-1])/2.0;
 			// The difference of the halves over their total, times 200.
 			this.symmetry = (summ-temp)/(summ+temp)*200.0;
 		}

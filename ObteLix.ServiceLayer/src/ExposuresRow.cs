@@ -452,7 +452,7 @@ namespace ObteLix.ServiceLayer
 			// found, CAX passes.
 			if (BaselineID != Guid.Empty)
 			{
-				IDose thisRow = (IDose)this;
+				IDose thisRow = this;
 				BaselinesRow baseRow = BaselinesRow;
 				if (baseRow != null)
 				{

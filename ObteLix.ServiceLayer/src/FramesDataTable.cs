@@ -38,7 +38,7 @@ namespace ObteLix.ServiceLayer
 			foreach (FramesRow row in List) 
 			{
 				if (row.ID == ID)
-					return ((FramesRow)(row));
+					return row;
 			}
 			return null;
 		}

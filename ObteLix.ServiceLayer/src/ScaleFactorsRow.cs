@@ -123,7 +123,7 @@ namespace ObteLix.ServiceLayer
             Double[] ScaleFactors = new Double[10];
             for ( int i = 0; i < 10; i++ )
             {
-                ScaleFactors[i] = (double)this[i];
+                ScaleFactors[i] = this[i];
             }
             return ScaleFactors;
         }
