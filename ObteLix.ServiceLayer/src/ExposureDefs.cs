@@ -167,11 +167,11 @@ namespace ObteLix.ServiceLayer
             row.MURate = dr.GetString(5);
             row.MUDose = dr.GetString(6);
             row.TrayMount = dr.GetBoolean(7);
-            row.GantryAngle = dr.GetString((8));
-            row.CollimatorAngle = dr.GetString((9));
-            row.SSD = dr.GetString((10));
-            row.SID = dr.GetString((11));
-            row.Buildup = dr.GetString((12));
+            row.GantryAngle = dr.GetString(8);
+            row.CollimatorAngle = dr.GetString(9);
+            row.SSD = dr.GetString(10);
+            row.SID = dr.GetString(11);
+            row.Buildup = dr.GetString(12);
             // The backing field is set directly, bypassing any logic in the property setter.
             row.m_FrameRate = dr.GetInt32(13);
             row.StartTrig = (MeasurementTriggers)dr.GetInt32(14);
