@@ -53,7 +53,7 @@ namespace ObteLix.ServiceLayer
 
         public static BaselinesDataTable GetAll()
         {
-            BaselinesDataTable a = new BaselinesDataTable();
+            BaselinesDataTable table = new BaselinesDataTable();
             AdminManager.Instance.sqlConnection1.Open();
             try
             {
@@ -67,7 +67,7 @@ namespace ObteLix.ServiceLayer
                     {
                         BaselinesRow row = new BaselinesRow();
                         ObjectFromDataReader(row, dr);
-                        a.AddBaselinesRow(row);
+                        table.AddBaselinesRow(row);
                     }
                 }
                 if (!dr.IsClosed)
@@ -77,7 +77,7 @@ namespace ObteLix.ServiceLayer
             {
                 AdminManager.Instance.sqlConnection1.Close();
             }
-            return a;
+            return table;
         }
 
                 /// <summary>

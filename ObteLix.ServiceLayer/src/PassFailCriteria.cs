@@ -37,7 +37,7 @@ namespace ObteLix.ServiceLayer
 
         public static PassFailCriteriaDataTable GetAll()
         {
-            PassFailCriteriaDataTable a = new PassFailCriteriaDataTable();
+            PassFailCriteriaDataTable table = new PassFailCriteriaDataTable();
             AdminManager.Instance.sqlConnection1.Open();
             try
             {
@@ -51,7 +51,7 @@ namespace ObteLix.ServiceLayer
                     {
                         PassFailCriteriaRow row = new PassFailCriteriaRow();
                         ObjectFromDataReader(row, dr);
-                        a.AddPassFailCriteriaRow(row);
+                        table.AddPassFailCriteriaRow(row);
                     }
                 }
                 if (!dr.IsClosed)
@@ -61,7 +61,7 @@ namespace ObteLix.ServiceLayer
             {
                 AdminManager.Instance.sqlConnection1.Close();
             }
-            return a;
+            return table;
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace ObteLix.ServiceLayer
 
         public static ScaleFactorsDataTable GetAll()
         {
-            ScaleFactorsDataTable a = new ScaleFactorsDataTable();
+            ScaleFactorsDataTable table = new ScaleFactorsDataTable();
             // Errors are shown to the user and swallowed, so the caller may receive a partial or
             // empty table.
             try
@@ -64,7 +64,7 @@ namespace ObteLix.ServiceLayer
                     {
                         ScaleFactorsRow row = new ScaleFactorsRow();
                         ObjectFromDataReader(row, dr);
-                        a.AddScaleFactorsRow(row);
+                        table.AddScaleFactorsRow(row);
                     }
                 }
                 if (!dr.IsClosed)
@@ -78,7 +78,7 @@ namespace ObteLix.ServiceLayer
             {
                 AdminManager.Instance.sqlConnection1.Close();
             }
-            return a;
+            return table;
         }
 
 
