@@ -62,16 +62,16 @@ namespace ObteLix.ServiceLayer
                         // so reordering the table breaks this. The stored day picks the slot, so
                         // it must be 0 to 6 or the list index throws. A later row for the same day
                         // overwrites an earlier one.
-                        int day2 = readerSchedule.GetInt32(1);
+                        int storedDay = readerSchedule.GetInt32(1);
                         Guid ID = readerSchedule.GetGuid(0);
                         int pos = readerSchedule.GetInt32(3);
-                        ScheduleRow newRow2 = ( ScheduleRow )List[day2];
-                        newRow2.m_Position = pos;
-                        newRow2.ID = ID;
-                        newRow2.m_bChanged = false;
+                        ScheduleRow dayRow = ( ScheduleRow )List[storedDay];
+                        dayRow.m_Position = pos;
+                        dayRow.ID = ID;
+                        dayRow.m_bChanged = false;
                         // The slot is flagged as already in the database and unchanged once its
                         // values are loaded.
-                        newRow2.m_bDBCreated = true;
+                        dayRow.m_bDBCreated = true;
                     }
                 }
                 watch = Environment.TickCount;
