@@ -17,7 +17,7 @@ namespace ObteLix.ServiceLayer
 			bool FlatYPass, double SymmetryX, double SymmetryY,
 			double FlatnessX, double FlatnessY, Guid BaselineID)
 		{
-			Guid ssID = GuidGenerator.NewGuid();
+			Guid ID = GuidGenerator.NewGuid();
 
 			return null;
 		}

@@ -706,8 +706,8 @@ namespace ObteLix.ServiceLayer
 				if (lastFrame == null)
 					return 0;
 				double rate = ToRate(Convert.ToDouble(lastFrame[i])); 
-				double tempRate = ToRate(lastFrame[7]);
-				return (rate/tempRate); 
+				double referenceRate = ToRate(lastFrame[7]);
+				return (rate/referenceRate); 
 			}
 		}
 
