@@ -585,22 +585,21 @@ namespace DataAnalysisApp
 			pY[3] = new SydaRo.Points();
 			pY[4] = new SydaRo.Points();
 
-			ObteLix.ServiceLayer.IDose id1 = m_Exposure;
 			// Each series runs from the -2 position through the central axis to +2, so index 7
 			// sits at slot 2 in both X and Y and the two curves cross at label "0".
-			pX[0].Value = (float) id1[1];
-			pX[1].Value = (float) id1[2];
-			pX[2].Value = (float) id1[7];
-			pX[3].Value = (float) id1[8];
-			pX[4].Value = (float) id1[9];
+			pX[0].Value = (float) id[1];
+			pX[1].Value = (float) id[2];
+			pX[2].Value = (float) id[7];
+			pX[3].Value = (float) id[8];
+			pX[4].Value = (float) id[9];
 
 			// Y reads outward from 5 to 6, then 7, then 4 to 3, mirroring the grid layout where
 			// Yn2 is lowest and Y2 is highest.
-			pY[0].Value = (float) id1[5];
-			pY[1].Value = (float) id1[6];
-			pY[2].Value = (float) id1[7];
-			pY[3].Value = (float) id1[4];
-			pY[4].Value = (float) id1[3];
+			pY[0].Value = (float) id[5];
+			pY[1].Value = (float) id[6];
+			pY[2].Value = (float) id[7];
+			pY[3].Value = (float) id[4];
+			pY[4].Value = (float) id[3];
 
 			labelsOnX[0] = "-2";
 			labelsOnX[1] = "-1";
