@@ -554,19 +554,19 @@ namespace DataAnalysisApp
 			}
 
 			// Load Dose Data
-			ObteLix.ServiceLayer.IDose id = m_Exposure;
+			ObteLix.ServiceLayer.IDose dose = m_Exposure;
 			// Detector indices as shown: 0 constancy, 1/2 X negative side, 7 central axis, 8/9 X
 			// positive side, 3/4 and 5/6 the two Y sides.
-			txtCax.Text = id[7].ToString("F3");
-			txtXn1.Text = id[2].ToString("F3");
-			txtXn2.Text = id[1].ToString("F3");
-			txtX1.Text = id[8].ToString("F3");
-			txtX2.Text = id[9].ToString("F3");
-			txtY1.Text = id[4].ToString("F3");
-			txtYn1.Text = id[6].ToString("F3");
-			txtY2.Text = id[3].ToString("F3");
-			txtYn2.Text = id[5].ToString("F3");
-			txtConstancy.Text = id[0].ToString("F3");
+			txtCax.Text = dose[7].ToString("F3");
+			txtXn1.Text = dose[2].ToString("F3");
+			txtXn2.Text = dose[1].ToString("F3");
+			txtX1.Text = dose[8].ToString("F3");
+			txtX2.Text = dose[9].ToString("F3");
+			txtY1.Text = dose[4].ToString("F3");
+			txtYn1.Text = dose[6].ToString("F3");
+			txtY2.Text = dose[3].ToString("F3");
+			txtYn2.Text = dose[5].ToString("F3");
+			txtConstancy.Text = dose[0].ToString("F3");
 
 			// Update chart
 			SydaRo.Points[] pX = new SydaRo.Points[5];
@@ -587,19 +587,19 @@ namespace DataAnalysisApp
 
 			// Each series runs from the -2 position through the central axis to +2, so index 7
 			// sits at slot 2 in both X and Y and the two curves cross at label "0".
-			pX[0].Value = (float) id[1];
-			pX[1].Value = (float) id[2];
-			pX[2].Value = (float) id[7];
-			pX[3].Value = (float) id[8];
-			pX[4].Value = (float) id[9];
+			pX[0].Value = (float) dose[1];
+			pX[1].Value = (float) dose[2];
+			pX[2].Value = (float) dose[7];
+			pX[3].Value = (float) dose[8];
+			pX[4].Value = (float) dose[9];
 
 			// Y reads outward from 5 to 6, then 7, then 4 to 3, mirroring the grid layout where
 			// Yn2 is lowest and Y2 is highest.
-			pY[0].Value = (float) id[5];
-			pY[1].Value = (float) id[6];
-			pY[2].Value = (float) id[7];
-			pY[3].Value = (float) id[4];
-			pY[4].Value = (float) id[3];
+			pY[0].Value = (float) dose[5];
+			pY[1].Value = (float) dose[6];
+			pY[2].Value = (float) dose[7];
+			pY[3].Value = (float) dose[4];
+			pY[4].Value = (float) dose[3];
 
 			labelsOnX[0] = "-2";
 			labelsOnX[1] = "-1";
