@@ -63,9 +63,9 @@ namespace DataAnalysisApp
 			Chart.Location = new Point(2,17);
 			panelData.Location = new Point(2,17);
 			IntPtr hWnd = WinAPI.GetHWnd(panelData);
-			// Sets an extended window style on the panel through its native handle; the index and
-			// bits are passed as bare numbers.
-			WinAPI.SetWindowLong(hWnd, -20, 256);
+			// Sets an extended window style on the panel through its native handle; the style
+			// bits are passed as a bare number.
+			WinAPI.SetWindowLong(hWnd, (int)GetWindowLongParam.GWL_EXSTYLE, 256);
 
 			txtCax.Text= "";
 			txtConstancy.Text= "";
