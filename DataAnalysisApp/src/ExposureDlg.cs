@@ -151,10 +151,10 @@ namespace DataAnalysisApp {
 		private void OnMachineChanged(object sender, EventArgs e) {
 			// Outside initialisation this stays empty, so no definition is matched from the
 			// registry.
-			Guid UserCycleID					= Guid.Empty;
+			Guid UserDefinitionID					= Guid.Empty;
 			if (bInitializing == true) {
 				RegistryKey registry			= Registry.LocalMachine.CreateSubKey("ObteLix");
-				UserCycleID						= new Guid(registry.GetValue("LUExposureDef", Guid.Empty.ToString()).ToString());
+				UserDefinitionID						= new Guid(registry.GetValue("LUExposureDef", Guid.Empty.ToString()).ToString());
 				registry.Close();
 			}
 			try {
@@ -169,7 +169,7 @@ namespace DataAnalysisApp {
 				foreach (ObteLix.ServiceLayer.ExposureDefsRow definition in theExpDefs) {
 					itemIndex								= comboDefinition.Items.Add(definition);
 					if (bInitializing == true) {
-						if (definition.ID.CompareTo(UserCycleID) == 0) {
+						if (definition.ID.CompareTo(UserDefinitionID) == 0) {
 							comboDefinition.SelectedIndex	= itemIndex;
 						}
 					}
