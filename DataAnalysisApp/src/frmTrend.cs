@@ -421,10 +421,10 @@ namespace DataAnalysisApp
 			switch (Convert.ToInt32(comboWindow.SelectedItem))
 			{
 				case ((int)WindowSelection.Days):     
-                    dt = dt.AddDays((double)(-number));
+                    dt = dt.AddDays(-number);
                     break;
 				case ((int)WindowSelection.Weeks):
-				    dt = dt.AddDays((double)(-(number * 7)));
+				    dt = dt.AddDays(-(number * 7));
 					break;
 				case ((int)WindowSelection.Months):
 					dt = dt.AddMonths(-number);
