@@ -83,13 +83,13 @@ namespace DataAnalysisApp {
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
 			this.Text = "Select Exposure Definition";
-			this.Load += new EventHandler(ExposureDlg_Load);
+			this.Load += new EventHandler(ExposureDefDlg_Load);
 
 		}
  
 
 
-		private void ExposureDlg_Load(object sender, EventArgs e) {
+		private void ExposureDefDlg_Load(object sender, EventArgs e) {
 			
 			theMachines		= ObteLix.ServiceLayer.Machines.GetAll();
 

@@ -430,7 +430,7 @@ namespace DataAnalysisApp
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
 			this.Text = "frmExport";
-			this.Load += new System.EventHandler(this.frmTrend_Load);
+			this.Load += new System.EventHandler(this.frmExport_Load);
 		}
 		#endregion
 
@@ -543,7 +543,7 @@ namespace DataAnalysisApp
 		}
 		
 
-		private void frmTrend_Load(object sender, System.EventArgs e)
+		private void frmExport_Load(object sender, System.EventArgs e)
 		{
 			Cursor.Current = Cursors.Default;
 		}
