@@ -42,7 +42,7 @@ namespace DataAnalysisApp {
 			this.comboDefinition.Font = new Font("Tahoma", 8.25F, FontStyle.Regular);
 			this.comboDefinition.Location = new System.Drawing.Point(10, 65);
 			this.comboDefinition.Size = new Size(170, 21);
-			this.comboDefinition.SelectedIndexChanged += new EventHandler(OnExposureDefintionChange);
+			this.comboDefinition.SelectedIndexChanged += new EventHandler(OnExposureDefinitionChange);
 
 			this.label1.Font = new Font("Tahoma", 8.25F, FontStyle.Regular);
 			this.label1.Location = new Point(10, 50);
@@ -115,7 +115,7 @@ namespace DataAnalysisApp {
 			}
 		}
 
-		private void OnExposureDefintionChange(object sender, EventArgs e) {
+		private void OnExposureDefinitionChange(object sender, EventArgs e) {
 
 			try {
 				Guid DefinitionID						= (Guid)comboDefinition.SelectedValue;

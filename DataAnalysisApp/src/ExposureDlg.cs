@@ -56,7 +56,7 @@ namespace DataAnalysisApp {
 			this.comboDefinition.Font = new Font("Tahoma", 8.25F, FontStyle.Regular);
 			this.comboDefinition.Location = new System.Drawing.Point(10, 65);
 			this.comboDefinition.Size = new Size(135, 21);
-			this.comboDefinition.SelectedIndexChanged += new EventHandler(OnExposureDefintionChange);
+			this.comboDefinition.SelectedIndexChanged += new EventHandler(OnExposureDefinitionChange);
 
 			this.label1.Font = new Font("Tahoma", 8.25F, FontStyle.Regular);
 			this.label1.Location = new Point(10, 50);
@@ -183,7 +183,7 @@ namespace DataAnalysisApp {
 
 				// Called directly because the definition list may not raise a change when its
 				// selection stays the same.
-				OnExposureDefintionChange(null, EventArgs.Empty);
+				OnExposureDefinitionChange(null, EventArgs.Empty);
 			}
 			catch (Exception ex) {
  				MessageBox.Show("Attention machine: " + ex.Message);
@@ -196,7 +196,7 @@ namespace DataAnalysisApp {
 		}
 
 		// On a change exposure defintion change, get our new exposure list based on the vselection.
-		private void OnExposureDefintionChange(object sender, EventArgs e) {
+		private void OnExposureDefinitionChange(object sender, EventArgs e) {
 			try {
 				// Cleared before the checks so a definition with no selection shows an empty
 				// exposure list.

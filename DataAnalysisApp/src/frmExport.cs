@@ -162,7 +162,7 @@ namespace DataAnalysisApp
 
 			// Called once by hand because the definition combo has no data source yet. It shows
 			// the "select a valid" prompt until a machine is picked.
-			OnExposureDefintionChange(null, EventArgs.Empty);
+			OnExposureDefinitionChange(null, EventArgs.Empty);
 			timer1.Enabled = true;
 		}
 		#endregion
@@ -341,7 +341,7 @@ namespace DataAnalysisApp
 			comboDefinition.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular);
 			comboDefinition.Location = new System.Drawing.Point(75, 102);
 			comboDefinition.Size = new System.Drawing.Size(170, 21);
-			comboDefinition.SelectedIndexChanged += new System.EventHandler(this.OnExposureDefintionChange);
+			comboDefinition.SelectedIndexChanged += new System.EventHandler(this.OnExposureDefinitionChange);
 			lblExposureCount.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular);
 			lblExposureCount.Location = new System.Drawing.Point(15, 140);
 			lblExposureCount.Size = new System.Drawing.Size(295, 20);
@@ -789,7 +789,7 @@ namespace DataAnalysisApp
             }
 		}
 
-		private void OnExposureDefintionChange( object sender, EventArgs e )
+		private void OnExposureDefinitionChange( object sender, EventArgs e )
 		{
 			try
 			{
