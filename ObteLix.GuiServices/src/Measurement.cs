@@ -105,9 +105,9 @@ namespace ObteLix.GuiServices
 			percentColor2.nPercent = 80;
 
 			array.Clear();
-			array.Add( (object)percentColor );
-			array.Add( (object)percentColor1 );
-			array.Add( (object)percentColor2 );
+			array.Add( percentColor );
+			array.Add( percentColor1 );
+			array.Add( percentColor2 );
 			this.levelMeter.alPercentColor = array;
 
 			this.levelMeter.rangeMax = 100;
@@ -922,7 +922,7 @@ namespace ObteLix.GuiServices
 			levelMeter.Visible = false;
 			this.lbllevelMeter.Visible = false;
 
-			ExposuresRow dose = (ExposuresRow)Exposure;
+			ExposuresRow dose = Exposure;
 			txtFlatnessX.Text = dose.FlatnessX.ToString("F2");
 			txtFlatnessY.Text = dose.FlatnessY.ToString("F2");
 			txtSymmetryX.Text = dose.SymmetryX.ToString("F2");
