@@ -90,11 +90,11 @@ namespace ObteLix.GuiServices
             panelAbsolute.Location = new Point(5, 75);
             
             IntPtr pt = WinAPI.GetHWnd(panel1);
-            WinAPI.SetWindowLong(pt, -20, 256);
+            WinAPI.SetWindowLong(pt, (int)WinAPI.WindowLongFlags.GWL_EXSTYLE, 256);
             pt = WinAPI.GetHWnd(panelAbsolute);
-            WinAPI.SetWindowLong(pt, -20, 256);
+            WinAPI.SetWindowLong(pt, (int)WinAPI.WindowLongFlags.GWL_EXSTYLE, 256);
             pt = WinAPI.GetHWnd(panelName);
-            WinAPI.SetWindowLong(pt, -20, 256);
+            WinAPI.SetWindowLong(pt, (int)WinAPI.WindowLongFlags.GWL_EXSTYLE, 256);
 
             Title.BackColor = SystemColors.ActiveCaption;
 
