@@ -380,9 +380,9 @@ namespace ObteLix.GuiServices
 
 		private void btnAdd_Click(object sender, System.EventArgs e)
 		{
-            ObteLix.ServiceLayer.PassFailCriteriaRow mymanfac = thePassFail.NewPassFailCriteriaRow();
-            mymanfac.Name = "Untitled";
-            thePassFail.AddPassFailCriteriaRow(mymanfac);
+            ObteLix.ServiceLayer.PassFailCriteriaRow newRow = thePassFail.NewPassFailCriteriaRow();
+            newRow.Name = "Untitled";
+            thePassFail.AddPassFailCriteriaRow(newRow);
 
             // Clearing and resetting DataSource makes the combo rebuild its list so the new row
             // appears.
@@ -391,7 +391,7 @@ namespace ObteLix.GuiServices
             comboPassFail.DisplayMember = "Name";
             comboPassFail.ValueMember = "ID";
             // Selecting by ID makes the new row current, so the bound text boxes switch to it.
-            comboPassFail.SelectedValue = mymanfac.ID;
+            comboPassFail.SelectedValue = newRow.ID;
 		}
 
 		private void btnRemove_Click(object sender, System.EventArgs e)
