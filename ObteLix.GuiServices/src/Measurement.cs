@@ -714,7 +714,7 @@ namespace ObteLix.GuiServices
 			SoundPlayer sp = new SoundPlayer("Question.wav");
 			sp.Play();
 
-			m_MeasureMeasure();			
+			InternalMeasure();			
 		}
 		private void btnStop_Click(object sender, System.EventArgs e)
 		{
@@ -1080,7 +1080,7 @@ namespace ObteLix.GuiServices
 			set { Exposure.Pressure = value; }
 		}
 
-		public void m_MeasureMeasure()
+		public void InternalMeasure()
 		{
 			// If the detector has not been zeroed, cancel the measurement and zero it.
 			if( !IsZeroed )
@@ -1265,7 +1265,7 @@ namespace ObteLix.GuiServices
 				getOffsetLeakage();
 				m_ZeroDlg.EndZero();
 				if( m_bMeasureAfterZero )
-					m_MeasureMeasure();
+					InternalMeasure();
 			}
 		}
 
