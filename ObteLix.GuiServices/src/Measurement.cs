@@ -84,7 +84,7 @@ namespace ObteLix.GuiServices
 
 		public double[] Offset;
 		public double[] Leakage;
-		System.Collections.ArrayList m_Manager = new System.Collections.ArrayList();
+		System.Collections.ArrayList m_ZeroFrames = new System.Collections.ArrayList();
 
 		public Measurement( )
 		{
@@ -1275,25 +1275,25 @@ namespace ObteLix.GuiServices
 				return;
 
 			int med = m_data.ADCData[2];
-			WriteStatus("Frame count: " + m_Manager.Count.ToString());
+			WriteStatus("Frame count: " + m_ZeroFrames.Count.ToString());
 			if (m_data.AccTicks != 0)
 			{
-				m_Manager.Add(m_data);
+				m_ZeroFrames.Add(m_data);
 			}
 
 			// The first zero phase stops after 3 kept frames; the second adds 3 more to reach 6 in
 			// total. Frames with AccTicks of 0 are not counted.
-			if (StateZero1 == m_MeasurementState && 3 == m_Manager.Count)
+			if (StateZero1 == m_MeasurementState && 3 == m_ZeroFrames.Count)
 			{
 				detector.StopMeasurement();
 			}
-			if( 6 == m_Manager.Count )
+			if( 6 == m_ZeroFrames.Count )
 			{
 				WriteStatus("Done Zeroing");
 				detector.StopMeasurement();
 			}
 
-			m_ZeroDlg.SetZeroStatus( m_Manager.Count );
+			m_ZeroDlg.SetZeroStatus( m_ZeroFrames.Count );
 		}
 
 		public void Zero()
@@ -1308,7 +1308,7 @@ namespace ObteLix.GuiServices
 			Offset = new double[10];
 			Leakage = new double[10];
 
-			m_Manager.Clear();
+			m_ZeroFrames.Clear();
 
 			detector.StartTrigger = Trigger.Manual;
 			detector.StopTrigger = Trigger.Manual;

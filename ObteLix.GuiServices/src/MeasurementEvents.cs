@@ -21,7 +21,7 @@ namespace ObteLix.GuiServices
 
 		private void getOffsetLeakage()
 		{
-			WriteOffsets(m_Manager, Offset, Leakage);
+			WriteOffsets(m_ZeroFrames, Offset, Leakage);
 		}
 
 		/// <summary>

@@ -36,7 +36,7 @@ namespace ObteLix.GuiServices
 
         int[] FrameRates = new int[2] { 4000, 400 };
 
-        ArrayList m_Manager = new ArrayList();
+        ArrayList m_ZeroFrames = new ArrayList();
 
         //this determines whether the zero is done readying measurements so that the session can clean up and let mesaure run
         private bool zeroDone;
@@ -95,14 +95,14 @@ namespace ObteLix.GuiServices
                 }
                 else
                 {
-                    m_Manager.Add(m_data);
+                    m_ZeroFrames.Add(m_data);
                 }
             }
 
 
             // Six stored frames means frames 2–4 and 6–8 are in, three for each range setting, so
             // zeroing ends on frame 8.
-            if (m_Manager.Count == 6)
+            if (m_ZeroFrames.Count == 6)
             {
                 WriteStatus("Done Zeroing");
 
@@ -121,7 +121,7 @@ namespace ObteLix.GuiServices
         {
             // Resetting the count, the stored frames and ZeroDone lets Zero run again with a fresh
             // frame sequence.
-            m_Manager.Clear();
+            m_ZeroFrames.Clear();
             m_FrameCnt = 0;
             zeroDone = false;
             m_detector.StartTrigger = Trigger.Manual;

@@ -6,7 +6,7 @@ namespace ObteLix.GuiServices
 	{
 		private void getOffsetLeakage()
 		{
-			Measurement.WriteOffsets(m_Manager, Offset, Leakage);
+			Measurement.WriteOffsets(m_ZeroFrames, Offset, Leakage);
 		}
 	}
 }

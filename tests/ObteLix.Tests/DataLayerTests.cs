@@ -299,10 +299,10 @@ namespace ObteLix.Tests
 			try
 			{
 				Measurement measure = new Measurement();
-				// As a zero run starts: fresh Offset and Leakage, the frames kept in m_Manager.
+				// As a zero run starts: fresh Offset and Leakage, the frames kept in m_ZeroFrames.
 				measure.Offset = new double[10];
 				measure.Leakage = new double[10];
-				ArrayList frames = Field<ArrayList>(measure, "m_Manager");
+				ArrayList frames = Field<ArrayList>(measure, "m_ZeroFrames");
 				// Three frames of 400 ticks, three of 4000: chamber ch reads 80 + ch + 0.005 a tick, spread -1..+1.
 				foreach (uint ticks in new uint[] { 400, 4000 })
 					for (int spread = -1; spread <= 1; spread++)
