@@ -165,6 +165,7 @@ namespace System.Data.SqlServerCe
 		private SqliteCommand Inner(string sql, List<object> values)
 		{
 			SqliteCommand cmd = new SqliteCommand(sql, Connection.Inner);
+			Connection.Commands.Add(cmd);
 			if (Transaction != null)
 				cmd.Transaction = Transaction.Inner;
 			for (int i = 0; values != null && i < values.Count; i++)

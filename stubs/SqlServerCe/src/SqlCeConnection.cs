@@ -3,6 +3,7 @@
 // the host file is that path with '/' for '\' (the device root is the host root). Foreign keys
 // are enforced, as SQL Server CE does.
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -13,6 +14,8 @@ namespace System.Data.SqlServerCe
 	public class SqlCeConnection
 	{
 		internal SqliteConnection Inner;
+		/// <summary>The SQLite commands made on this connection, disposed when it closes.</summary>
+		internal List<SqliteCommand> Commands = new List<SqliteCommand>();
 
 		public SqlCeConnection()
 		{
@@ -49,7 +52,13 @@ namespace System.Data.SqlServerCe
 		public void Close()
 		{
 			if (Inner != null)
+			{
+				// Their statements end here, before the connection, and not later on the finalizer's thread.
+				foreach (SqliteCommand command in Commands)
+					command.Dispose();
+				Commands.Clear();
 				Inner.Close();
+			}
 			Inner = null;
 		}
 
