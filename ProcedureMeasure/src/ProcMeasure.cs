@@ -314,19 +314,19 @@ namespace ObteLix
 			{
 				if (measure.ExpDef.ApplyADCF)
 				{
-					TempPressDlg tckDlg = new TempPressDlg();
-					tckDlg.ShowDialog();
+					TempPressDlg tempDlg = new TempPressDlg();
+					tempDlg.ShowDialog();
 					// Cancelling the temperature and pressure dialog abandons the measurement. Any
 					// earlier exposure that was confirmed for overwrite is kept.
-					if (tckDlg.DialogResult == DialogResult.Cancel)
+					if (tempDlg.DialogResult == DialogResult.Cancel)
 					{
-						tckDlg.Dispose();
+						tempDlg.Dispose();
 						return;
 					}
 
-					measure.Temperature = tckDlg.Temperature;
-					measure.Pressure = tckDlg.Pressure;
-					tckDlg.Dispose();
+					measure.Temperature = tempDlg.Temperature;
+					measure.Pressure = tempDlg.Pressure;
+					tempDlg.Dispose();
 				}
 				else
 				{
