@@ -537,6 +537,8 @@ namespace ProcedureDefinitionApp
 				
 				CurrencyManager cm2 = (CurrencyManager) comboMachineSchedule.BindingContext[theMachines];
 				cm2.Refresh();
+				if(comboMachine.SelectedIndex == -1 && cm1.Count > 0) comboMachine.SelectedIndex = 0;
+				if(comboMachineSchedule.SelectedIndex == -1 && cm2.Count > 0) comboMachineSchedule.SelectedIndex = 0;
 			}
 			
 			Cursor.Current= Cursors.Default;
@@ -557,6 +559,8 @@ namespace ProcedureDefinitionApp
 				
 				CurrencyManager cm2 = (CurrencyManager) comboMachineSchedule.BindingContext[theMachines];
 				cm2.Refresh();
+				if(comboMachine.SelectedIndex == -1 && cm1.Count > 0) comboMachine.SelectedIndex = 0;
+				if(comboMachineSchedule.SelectedIndex == -1 && cm2.Count > 0) comboMachineSchedule.SelectedIndex = 0;
 			}
 		}
 

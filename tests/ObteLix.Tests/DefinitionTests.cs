@@ -146,13 +146,28 @@ namespace ObteLix.Tests
 			Field<TabControl>(form, "tabControl1").SelectedIndex = 2;
 			Assert.Equal(0, Field<ListBox>(form, "lbUnscheduled").Items.Count);
 			Field<TabControl>(form, "tabControl1").SelectedIndex = 0;
-			foreach (string name in new string[] { "Linac N", "Linac M" })
+			foreach (string name in new string[] { "Linac N", "Linac M", "Spare" })
 				using (new Answering(f => { Field<TextBox>(f, "txtName").Text = name; Click(f, "btnOK_Click"); }))
 					Click(form, "btnAddMachine_Click");
 			Assert.NotNull(Field<ComboBox>(form, "comboMachine").SelectedValue);
 			// The Schedule tab reads the schedule combo's machine.
 			Field<TabControl>(form, "tabControl1").SelectedIndex = 2;
 			Assert.Equal("Linac N", Field<ComboBox>(form, "comboMachineSchedule").Text);
+			// After a machine is removed both combos still choose one.
+			Field<TabControl>(form, "tabControl1").SelectedIndex = 0;
+			ListView machines = Field<ListView>(form, "lvMachines");
+			machines.FocusedItem = machines.FindItemWithText("Spare");
+			using (new Answering(f => f.DialogResult = DialogResult.Yes))
+				Click(form, "btnDeleteMachine_Click");
+			Assert.Equal(2, machines.Items.Count);
+			Assert.NotNull(Field<ComboBox>(form, "comboMachine").SelectedValue);
+			Assert.NotNull(Field<ComboBox>(form, "comboMachineSchedule").SelectedValue);
+			// And after one is edited.
+			machines.FocusedItem = machines.FindItemWithText("Linac M");
+			using (new Answering(f => { Field<TextBox>(f, "txtName").Text = "Linac K"; Click(f, "btnOK_Click"); }))
+				Click(form, "btnViewMachine_Click");
+			Assert.NotNull(Field<ComboBox>(form, "comboMachine").SelectedValue);
+			Assert.NotNull(Field<ComboBox>(form, "comboMachineSchedule").SelectedValue);
 			form.Dispose();
 		}
 
